@@ -1,0 +1,9 @@
+namespace Sellania.UncLib.LinProp
+{
+    /// <summary>
+    /// Dummy class used in case BackgroundWorker is not available
+    /// </summary>
+    public class BackgroundWorker
+    {
+    }
+}

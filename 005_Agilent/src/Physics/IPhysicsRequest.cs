@@ -1,0 +1,28 @@
+using System;
+
+namespace Agilent.Physics
+{
+	/// <summary>
+	/// This is the contract for a measurement request. It runs through Process, can be stopped with
+	/// Abort, and persists its settings with Save and Recall.
+	/// </summary>
+	public interface IPhysicsRequest : IDisposable
+	{
+		IPhysicsParameters PhysicsParameters{get;}
+		Version ClientVersion{get;}
+		Version ServerVersion{get;}
+		Guid RequestID{get;set;}
+		void Process();
+        void Process(bool ASAP);
+		void Abort();
+		object GetRequestInterface(Type interfaceType);
+		/// <summary>
+		/// Recall calls this once for each name=value line it reads from a file.
+		/// </summary>
+		void ParsePropertyFromString(string name,string val);
+		void Save(string filename);
+		void Recall(string filename);
+		EventArgs PreviewSettings();
+
+	}
+}
