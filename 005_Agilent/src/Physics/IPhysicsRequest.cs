@@ -24,5 +24,22 @@ namespace Agilent.Physics
 		void Recall(string filename);
 		EventArgs PreviewSettings();
 
+        event BaseCompleteEventHandler BaseComplete;
+
+        event AbortCompleteEventHandler AbortComplete;
+
+        /// <summary>
+        /// Reads length points from offset on one channel of the capture identified by
+        /// resourceHandle.
+        /// </summary>
+        double[] DataRead(int channel, int offset, int length, Guid resourceHandle);
+
+        float[] DataReadFloat(int channel, int offset, int length, Guid resourceHandle);
+
+        /// <summary>
+        /// Total points available to DataRead.
+        /// </summary>
+        int DataReadLength();
+
 	}
 }

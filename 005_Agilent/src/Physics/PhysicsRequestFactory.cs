@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Diagnostics;
-using System.Runtime.Remoting.Messaging;
 using System.Net.Sockets;
 using System.Text;
 using System.Runtime;

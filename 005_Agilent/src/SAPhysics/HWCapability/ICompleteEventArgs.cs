@@ -1,7 +1,7 @@
 using System.Collections;
 
 // ReSharper disable once CheckNamespace
-namespace Agilent.SAPhysics.HWCapability
+namespace Agilent.Physics
 {
     /// <summary>
     /// Outputs is plain object; a handler casts it to the ICompleteEventArgs level it needs.
