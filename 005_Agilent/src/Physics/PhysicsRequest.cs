@@ -123,7 +123,7 @@ namespace Agilent.Physics
 
 		}
 
-		public EventArgs PreviewSettings()
+		public virtual EventArgs PreviewSettings()
 		{
 			return null;
 		}

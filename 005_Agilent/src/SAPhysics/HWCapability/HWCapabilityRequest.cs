@@ -106,7 +106,7 @@ namespace Agilent.SAPhysics.HWCapability
         }
 
 
-        public CompleteEventArgs PreviewSettings()
+        public override CompleteEventArgs PreviewSettings()
         {
             // Builds the same result Process would send, without raising Complete.
             return CalcCompleteEventArgs();
