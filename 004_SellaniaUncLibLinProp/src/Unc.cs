@@ -2,6 +2,7 @@ using Sellania.UncLib.LinProp.Misc;
 using Sellania.UncLib.Core;
 using Sellania.UncLib.LinProp;
 using Sellania.UncLib.Core.Unc;
+using System.Threading.Tasks;
 
 namespace Sellania.UncLib.LinProp
 {

@@ -4,6 +4,7 @@ using Sellania.UncLib.Core;
 using Sellania.UncLib.Core.Unc;
 using Sellania.UncLib.Core.Unc.Interface;
 using Sellania.UncLib.Core.Ndims;
+using System.Threading.Tasks;
 
 namespace Sellania.UncLib.LinProp
 {
