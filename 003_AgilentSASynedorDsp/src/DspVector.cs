@@ -2297,6 +2297,9 @@ namespace Agilent.SA.SynedorDsp
 
         public void ConvertTo(Type type)
         {
+            // Array types map to their element types, as in the constructors
+            if (type == typeof(float[])) type = typeof(float);
+            if (type == typeof(double[])) type = typeof(double);
             // Return quickly, if same type
             if (_type == type)
             {
