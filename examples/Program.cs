@@ -15,6 +15,7 @@ namespace Examples
             {
                 case "005": return Part005.Run(rest);
                 case "004": return Part004.Run(rest);
+                case "003": return Part003.Run(rest);
                 default:
                     Console.WriteLine("usage: Examples <part> [arguments]   (part: 001 002 003 004 005)");
                     return 2;
