@@ -82,3 +82,159 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    using System.Collections.Generic;
+    using System.Linq;
+
+    // Streaming filters, the resampling engine, averaging and correlation (issue 11).
+    public class DspFilterTests
+    {
+        static double[] Vals(DspVector v)
+        {
+            int n = v.Points * (v.IsComplex ? 2 : 1);
+            double[] r = new double[n];
+            for (int i = 0; i < n; i++) r[i] = Convert.ToDouble(v.Data.GetValue(v.Offset + i));
+            return r;
+        }
+
+        static DspVector Vec(Type t, params double[] x)
+        {
+            return t == typeof(float) ? new DspVector(Array.ConvertAll(x, d => (float)d)) : new DspVector(x);
+        }
+
+        static DspVector New(Type t) { return new DspVector(t); }
+
+        static double[] Slice(double[] x, int from, int count)
+        {
+            double[] r = new double[count];
+            Array.Copy(x, from, r, 0, count);
+            return r;
+        }
+
+        static void Near(double[] want, double[] got, double tol)
+        {
+            Assert.Equal(want.Length, got.Length);
+            for (int i = 0; i < want.Length; i++) Assert.True(Math.Abs(want[i] - got[i]) <= tol, $"[{i}] {want[i]} != {got[i]}");
+        }
+
+        // Runs f over x whole, then in two blocks through one state; both must agree.
+        static double[] Blocks(double[] x, int split, Action<DspVector, DspVector, DspVector> f)
+        {
+            DspVector whole = New(typeof(double)), a = New(typeof(double)), b = New(typeof(double)), st = New(typeof(double));
+            f(new DspVector(x), whole, New(typeof(double)));
+            f(new DspVector(Slice(x, 0, split)), a, st);
+            f(new DspVector(Slice(x, split, x.Length - split)), b, st);
+            Near(Vals(whole), Vals(a).Concat(Vals(b)).ToArray(), 1e-12);
+            return Vals(whole);
+        }
+
+        [Fact]
+        public void StreamingFilters_SmoothDecimateAndResampleAcrossBlocks()
+        {
+            double[] step = Enumerable.Range(0, 40).Select(i => i < 10 ? 0.0 : 1.0).ToArray();
+            double[] avg = Blocks(step, 25, (s, o, st) => o.DigFilter_Fir(s, new DspVector(new double[] { 0.25, 0.25, 0.25, 0.25 }), st));
+            Near(new double[] { 0, 0.25, 0.5, 0.75, 1, 1 }, Slice(avg, 9, 6), 1e-12);
+
+            double[] dec = Blocks(avg, 25, (s, o, st) => o.DigFilter_Decimate(s, 3, st));
+            Near(Enumerable.Range(0, 14).Select(i => avg[3 * i]).ToArray(), dec, 0);
+
+            // Symmetric halves against the full taps: odd [1 2 3 2 1] decimated by 2, even anti [1 2 -2 -1].
+            double[] ramp = Enumerable.Range(0, 30).Select(i => Math.Sin(i * 0.7) + i).ToArray();
+            Func<double[], double[]> fir = h => { DspVector o = New(typeof(double)); o.DigFilter_Fir(new DspVector(ramp), new DspVector(h), New(typeof(double))); return Vals(o); };
+            double[] odd = fir(new double[] { 1, 2, 3, 2, 1 });
+            Near(Enumerable.Range(0, 15).Select(i => odd[2 * i]).ToArray(),
+                Blocks(ramp, 13, (s, o, st) => o.DigFilter_SymFirDecimate(s, new DspVector(new double[] { 1, 2, 3 }), true, false, 2, st)), 1e-9);
+            Near(fir(new double[] { 1, 2, -2, -1 }),
+                Blocks(ramp, 13, (s, o, st) => o.DigFilter_SymFir(s, new DspVector(new double[] { 1, 2 }), false, true, st)), 1e-9);
+
+            // Both hardware filters halve the rate, pass DC and stop the alternating signal at Nyquist.
+            foreach (HwFilterType t in new[] { HwFilterType.HalfBand, HwFilterType.Cic })
+            {
+                double[] dc = Blocks(Enumerable.Repeat(1.0, 64).ToArray(), 21, (s, o, st) => o.DigFilter_HwFilter(s, t, st));
+                double[] ny = Blocks(Enumerable.Range(0, 64).Select(i => i % 2 == 0 ? 1.0 : -1.0).ToArray(), 21, (s, o, st) => o.DigFilter_HwFilter(s, t, st));
+                Assert.Equal(32, dc.Length);
+                Near(Enumerable.Repeat(1.0, 12).ToArray(), Slice(dc, 20, 12), 1e-9);
+                Near(new double[12], Slice(ny, 20, 12), 1e-3);
+            }
+
+            // A linear-interpolation table [0 1 0] (one input sample apart) doubles the rate of a ramp,
+            // one input sample late; the sinc kernel halves a slow cosine, eight input samples late.
+            double[] up = Blocks(Enumerable.Range(0, 10).Select(i => (double)i).ToArray(), 7,
+                (s, o, st) => o.DigFilter_Resample(s, ResampleLookupType.TableLinear, new DspVector(new double[] { 0, 1, 0 }), 2.0, st));
+            Near(Enumerable.Range(0, 20).Select(j => Math.Max(0, j / 2.0 - 1)).ToArray(), up, 1e-12);
+            double w = 2 * Math.PI / 50;
+            double[] down = Blocks(Enumerable.Range(0, 200).Select(i => Math.Cos(w * i)).ToArray(), 77,
+                (s, o, st) => o.DigFilter_Resample2(s, ResampleLookupType.TableLinear, ResampleType.Sinc, 0.5, st));
+            Assert.Equal(100, down.Length);
+            Near(Enumerable.Range(8, 92).Select(j => Math.Cos(w * (2 * j - 8))).ToArray(), Slice(down, 8, 92), 1e-3);
+        }
+
+        [Theory]
+        [InlineData(typeof(double))]
+        [InlineData(typeof(float))]
+        public void ResampleEngine_HalvesACosineWithConsistentCounts(Type type)
+        {
+            DspResampleCoef coef = new DspResampleCoef(type);
+            coef.Setup(0.5, true, ResamplingType.Sinc);
+            Assert.Equal(200, coef.GetOutputPoints(400, false, false));
+            Assert.Equal(399, coef.GetInputPoints(200, false));
+            double delayIn = coef.GetDelayPoints(false), delayOut = coef.GetDelayPoints(true), settle = coef.GetSettlePoints(true);
+            Assert.Equal(delayIn * 0.5, delayOut, 5);
+            Assert.Equal(2 * delayOut, settle, 5);
+            Assert.Equal(200 - (int)Math.Ceiling(settle), coef.GetOutputPoints(400, true, false));
+            Assert.Equal(coef.GetInputPoints(200, false) + (int)Math.Ceiling(settle) * 2, coef.GetInputPoints(200, true));
+
+            double w = 2 * Math.PI / 80;
+            double[] x = Enumerable.Range(0, 400).Select(i => Math.Cos(w * i)).ToArray();
+            DspResampleState state = new DspResampleState(coef, false);
+            Func<int, int, double[]> run = (from, n) => { DspVector o = New(type); o.HighLevel_Resample(Vec(type, Slice(x, from, n)), New(type), coef, state); return Vals(o); };
+            double[] y = run(0, 150).Concat(run(150, 250)).ToArray();
+            Assert.Equal(200, y.Length);
+            int s0 = (int)Math.Ceiling(settle);
+            Near(Enumerable.Range(s0, 200 - s0).Select(j => Math.Cos(w * (2 * j - delayIn))).ToArray(), Slice(y, s0, 200 - s0), 1e-4);
+
+            // Reset forgets the history: the whole signal again gives the same output.
+            state.Reset(coef);
+            Near(y, run(0, 400), 1e-5);
+            state.Dispose();
+            state.Dispose();
+        }
+
+        [Fact]
+        public void AverageAndCorrelate_EachTypeAndDelay()
+        {
+            double[][] traces = { new double[] { 1, 4, 2 }, new double[] { 3, 0, 2 }, new double[] { 2, 2, 8 } };
+            var want = new Dictionary<AverageType, double[]>
+            {
+                [AverageType.Linear] = new double[] { 2, 2, 4 },
+                [AverageType.Exponential] = new double[] { 2, 2, 5 },
+                [AverageType.MaxHold] = new double[] { 3, 4, 8 },
+                [AverageType.MinHold] = new double[] { 1, 0, 2 },
+            };
+            foreach (var kv in want)
+            {
+                DspVector avg = New(typeof(double));
+                for (int k = 0; k < traces.Length; k++)
+                    avg.HighLevel_Average(new DspVector(traces[k]), New(typeof(double)), kv.Key, k + 1, 3, 0.5, 0);
+                Near(kv.Value, Vals(avg), 1e-12);
+            }
+
+            // A copy delayed by 5 peaks at lag 5; with zoom lag 0 sits at index pts/2 and a lead shows too.
+            double[] sig = Enumerable.Range(0, 64).Select(i => Math.Sin(i * i * 0.37)).ToArray();
+            double[] late = new double[5].Concat(sig).Take(64).ToArray();
+            Func<double[], double[], bool, int> peak = (a, b, zoom) =>
+            {
+                DspVector r = New(typeof(double));
+                r.HighLevel_Correlate(new DspVector(a), new DspVector(b), New(typeof(double)), 32, zoom);
+                double[] v = Vals(r);
+                Assert.Equal(32, v.Length);
+                return Array.IndexOf(v, v.Max());
+            };
+            Assert.Equal(5, peak(sig, late, false));
+            Assert.Equal(21, peak(sig, late, true));
+            Assert.Equal(11, peak(late, sig, true));
+        }
+    }
+}
