@@ -169,6 +169,12 @@ namespace Tests
                 (s, o, st) => o.DigFilter_Resample2(s, ResampleLookupType.TableLinear, ResampleType.Sinc, 0.5, st));
             Assert.Equal(100, down.Length);
             Near(Enumerable.Range(8, 92).Select(j => Math.Cos(w * (2 * j - 8))).ToArray(), Slice(down, 8, 92), 1e-3);
+
+            // Arguments no filter can run with are refused.
+            DspVector one = new DspVector(new double[] { 1, 2, 3 });
+            Assert.Throws<ArithmeticException>(() => New(typeof(double)).DigFilter_Decimate(one, 0, New(typeof(double))));
+            Assert.Throws<ArithmeticException>(() => New(typeof(double)).DigFilter_Fir(one, New(typeof(double)), New(typeof(double))));
+            Assert.Throws<ArithmeticException>(() => New(typeof(double)).DigFilter_Resample2(one, ResampleLookupType.TableLinear, ResampleType.Sinc, 0, New(typeof(double))));
         }
 
         [Theory]
@@ -176,6 +182,8 @@ namespace Tests
         [InlineData(typeof(float))]
         public void ResampleEngine_HalvesACosineWithConsistentCounts(Type type)
         {
+            Assert.Throws<ArithmeticException>(() => new DspResampleState(new DspResampleCoef(type), false));
+            Assert.Throws<ArithmeticException>(() => new DspResampleCoef(type).Setup(0, false, ResamplingType.Sinc));
             DspResampleCoef coef = new DspResampleCoef(type);
             coef.Setup(0.5, true, ResamplingType.Sinc);
             Assert.Equal(200, coef.GetOutputPoints(400, false, false));
