@@ -180,8 +180,10 @@ static double *xf_taps(const xf_wnd *p, int n, double len, int sym)
 		return NULL;
 	if (len <= 0.0)
 		len = sym ? n - 1 : n;
-	for (i = 0; i < n; i++)
-		w[i] = len > 0.0 ? xf_shape(p, (i - c) / len + 0.5) : 1.0;
+	for (i = 0; i < n; i++) {
+		double x = (i - c) / len + 0.5;
+		w[i] = len <= 0.0 ? 1.0 : (!sym && x >= 1.0) ? 0.0 : xf_shape(p, x);
+	}
 	return w;
 }
 
