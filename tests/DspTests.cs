@@ -160,6 +160,13 @@ namespace Tests
             Assert.Equal((7, true), (half.Points, half.IsComplex));
             half.Inplace_FFT(DirectionType.Inverse);
             Near(Make(7, i => i, true), half, 1e-4);
+            var inverse = Vec(type, false, Make(7, i => i));
+            inverse.Inplace_RealDFT();
+            inverse.Inplace_InverseRealDFT(true);
+            Near(Make(7, i => i), inverse);
+            var bitrev = Vec(type, false, Make(8, i => i));
+            bitrev.Inplace_BitReverseScale();
+            Near(new double[] { 0, 0.5, 0.25, 0.75, 0.125, 0.625, 0.375, 0.875 }, bitrev);
 
             var dct = Vec(type, false, 1, 1, 1, 1);
             dct.Inplace_DCT(DctType.Forward);
