@@ -334,9 +334,9 @@ static double xf_kernel(int type, const xf_wnd *p, double t, double *width)
 		*width = 2.0;
 		return a < 1.0 ? 1.5 * a * a * a - 2.5 * a * a + 1.0 :
 			a < 2.0 ? -0.5 * a * a * a + 2.5 * a * a - 4.0 * a + 2.0 : 0.0;
-	case DSP_RSMP_SINC:	/* Lanczos, 4 lobes */
-		*width = 4.0;
-		return a < 4.0 ? xf_sinc(t) * xf_sinc(t / 4.0) : 0.0;
+	case DSP_RSMP_SINC:	/* Blackman-windowed sinc over 8 input samples each side */
+		*width = 8.0;
+		return a < 8.0 ? xf_sinc(t) * (0.42 + 0.5 * cos(M_PI * t / 8.0) + 0.08 * cos(M_PI * t / 4.0)) : 0.0;
 	default:		/* sinc in a window given by the caller over [-W, W] */
 		return xf_sinc(t) * xf_shape(p, t / (2.0 * *width) + 0.5);
 	}
