@@ -135,7 +135,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 				}
 				else
 				{
-					DPrint.Print(0,"No Update Required. SBM Version={0)\n", mainVersion);
+					DPrint.Print(0,"No Update Required. SBM Version={0}\n", mainVersion);
 				}
 			}
 			return false;

@@ -1,5 +1,4 @@
 using System;
-using Agilent.IxbeTro.Hardware.SystemBoardMCU;
 using System.IO;
 using System.Threading;
 

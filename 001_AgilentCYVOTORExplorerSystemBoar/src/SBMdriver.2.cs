@@ -84,6 +84,29 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 		/// 1 &lt;&lt; 31 sets the sign bit of int, so this value is negative.
 		/// </summary>
 		REVSERVED_31			= (1 << 31),
+
+		// names the status parse reads the bits under
+		BOOT					= OPERATING_IN_BOOT_MODE,
+		CHARGER_CHECK			= EXTERNAL_DC,
+		BATTERY_CHECK			= BATTERY,
+		BATTERY_CHARGED			= BATTERY_FULLY_CHARGED,
+		PWRBUTTON				= POWERBUTTON_DOWN,
+		VVS_ON					= VVS_ENABLED,
+		VVS_TRIPPED				= VVS_OVER_CURRENT,
+		POWER_BTN_DURATION		= AUTO_ON,
+		// no bit in this status word
+		BATTERY_ERROR			= 0,
+		BATTERY_OVERVOLT		= 0,
+	}
+
+	public enum BatteryState : int
+	{
+		Charging,
+		Charged,
+		ErrorBatteryCommunications,
+		Functional,
+		ErrorBatteryOverVoltage,
+		NotInstalled,
 	}
 
 

@@ -242,22 +242,30 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
             {
                 return;
             }
+            // With no reader left, the receiver returns after the read error that closing the
+            // link gives it.
+            m_StreamReader = null;
             if (m_Port is SerialPort)
             {
                 SerialPort port = (SerialPort)m_Port;
                 port.Close();
                 port = null;
-                m_ListenerThread.Abort();
+                StopReceiver();
                 return;
             }
             if (m_Port is TcpClient)
             {
                 TcpClient port = (TcpClient)m_Port;
                 port.Close();
-                if (m_ListenerThread != null)
-                {
-                    m_ListenerThread.Abort();
-                }
+                StopReceiver();
+            }
+        }
+
+        private void StopReceiver()
+        {
+            if (m_ListenerThread != null && m_ListenerThread.IsAlive && Thread.CurrentThread != m_ListenerThread)
+            {
+                m_ListenerThread.Join(15000);
             }
         }
 
