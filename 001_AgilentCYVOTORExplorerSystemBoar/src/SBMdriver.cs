@@ -213,12 +213,58 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
         }
 
         /// <summary>
-        /// Probe that decides whether an MCU answers on the stream. As written it always returns
-        /// false, so the factory never returns a connected driver.
+        /// Probe that decides whether an MCU answers on the stream: sends a status query and
+        /// returns true when a reply line holding a '&lt;' frame comes back within about a second.
+        /// It reads no further than that line, so the receiver takes the stream from there.
         /// </summary>
         private static bool CheckForSBM(Stream stream)
         {
-            return false;
+            byte[] query = Encoding.ASCII.GetBytes(new SBMdriver(null, null).FormatQuery(SBM_MESSAGE.STATUS) + Environment.NewLine);
+            int readTimeout = stream.CanTimeout ? stream.ReadTimeout : 0;
+            try
+            {
+                if (stream.CanTimeout)
+                {
+                    stream.ReadTimeout = 1000;
+                }
+                stream.Write(query, 0, query.Length);
+                stream.Flush();
+                DateTime end = DateTime.Now.AddSeconds(1);
+                StringBuilder line = new StringBuilder();
+                while (DateTime.Now < end)
+                {
+                    int c = stream.ReadByte();
+                    if (c < 0)
+                    {
+                        return false;
+                    }
+                    if (c != '\n')
+                    {
+                        line.Append((char)c);
+                    }
+                    else if (line.ToString().IndexOf('<') >= 0)
+                    {
+                        return true;
+                    }
+                    else
+                    {
+                        line.Length = 0;
+                    }
+                }
+                return false;
+            }
+            catch (Exception)
+            {
+                // a read that times out ends the probe
+                return false;
+            }
+            finally
+            {
+                if (stream.CanTimeout)
+                {
+                    stream.ReadTimeout = readTimeout;
+                }
+            }
         }
 
         public void ClearAllMsgCounters()
