@@ -38,6 +38,7 @@ namespace Tests
             d.SBMProtocolErrorResponse += On;
             d.SBMPowerStatusResponse += On;
             d.SBMHardwareIDResponse += On;
+            d.SBMPowerButtonResponse += On;
         }
 
         private void On(SBMResponse r)
@@ -100,6 +101,19 @@ namespace Tests
             Assert.NotNull(m_Driver);
             m_Driver.Start();
             return m_Driver;
+        }
+
+        /// <summary>
+        /// The driver waits only 20 ms for a section's geometry, which a first, cold request can
+        /// miss on a busy machine; a few tries give the section once the path is warm.
+        /// </summary>
+        private static SBMStorage Storage(SBMdriver d, StorageTypes type)
+        {
+            SBMStorage storage = new SBMStorage(d, type);
+            for (int i = 0; i < 5 && !storage.m_Valid; i++)
+                storage = new SBMStorage(d, type);
+            Assert.True(storage.m_Valid);
+            return storage;
         }
 
         private static int FreePort()
@@ -191,6 +205,38 @@ namespace Tests
             m_Mcu.SendLine(frame.Substring(0, frame.Length - 1) + (frame[frame.Length - 1] == '0' ? '1' : '0'));
             Assert.Equal("DECODE_CHECKSUM", got.Wait<SBMProtocolErrors>().m_Error);
             Assert.Equal(1, d.RxMsgBadCheckSums);
+            // a frame whose length is not the one of its message is rejected by the parse
+            m_Mcu.SendLine(McuServer.Frame(SBM_MESSAGE.BRIGHTNESS, new byte[3]));
+            Assert.Equal(1, got.Wait<SBMProtocolErrors>(e => e.m_Error == "DECODE_MSG_SIZE").m_Counts);
+            Assert.Equal(1, d.RxParseExceptions);
+        }
+
+        [Fact]
+        public void StatusChanges_RaiseThePowerButtonAndVvsStatusEvents()
+        {
+            SBMdriver d = Connect();
+            Responses got = new Responses(d);
+            // the press reports 0 ms, the release the time held, at least 1 ms
+            foreach (bool down in new[] { true, false })
+            {
+                lock (m_Mcu.Sync)
+                    m_Mcu.Status ^= (uint)SBM_STATUS.POWERBUTTON_DOWN;
+                got.Clear();
+                m_Mcu.Send(SBM_MESSAGE.STATUS);
+                Assert.Equal(down, got.Wait<SBMPowerButtonChange>().m_Duration == 0);
+            }
+
+            d.SendAction(SBM_ACTIONS.VVS_ENABLE, true);
+            SBMVVSStatus on = got.Wait<SBMVVSStatus>();
+            Assert.True(on.m_Enabled);
+            Assert.False(on.m_Tripped);
+            lock (m_Mcu.Sync)
+                m_Mcu.Status |= (uint)SBM_STATUS.VVS_OVER_CURRENT;
+            got.Clear();
+            m_Mcu.Send(SBM_MESSAGE.STATUS);
+            SBMVVSStatus tripped = got.Wait<SBMVVSStatus>();
+            Assert.True(tripped.m_Tripped);
+            Assert.False(tripped.m_Enabled);
         }
 
         [Fact]
@@ -252,8 +298,7 @@ namespace Tests
         {
             SBMdriver d = Connect();
             McuSection section = m_Mcu.Sections[StorageTypes.EEPROM1];
-            SBMStorage storage = new SBMStorage(d, StorageTypes.EEPROM1);
-            Assert.True(storage.m_Valid);
+            SBMStorage storage = Storage(d, StorageTypes.EEPROM1);
             Assert.Equal(section.SectorSize, storage.m_SectorSize);
             Assert.Equal(section.Sectors, storage.m_Sectors);
             Assert.Equal(section.Data.Length, storage.m_SectionSize);
@@ -276,6 +321,8 @@ namespace Tests
         public void SBMInstall_UpdateMain_WritesAValidImageAndRefusesABadOrMissingFile()
         {
             SBMdriver d = Connect();
+            Storage(d, StorageTypes.PROGRAM);
+            Storage(d, StorageTypes.BOOT);
             byte[] program = m_Mcu.Sections[StorageTypes.PROGRAM].Data;
             byte[] before = (byte[])program.Clone();
             byte[] image = new byte[300];

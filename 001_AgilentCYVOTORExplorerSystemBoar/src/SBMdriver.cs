@@ -429,9 +429,9 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                             RxParseErrors++;
                             ret= SBM_MSGERROR.PARSE_ERROR;
                         }
-                        // Error codes are negative and success is zero or more, so this covers
-                        // both rejected frames and exceptions caught above.
-                        if (ret < 0)
+                        // Any code but SUCCESS, so this covers both rejected frames and
+                        // exceptions caught above.
+                        if (ret != SBM_MSGERROR.SUCCESS)
                         {
                             RxParseExceptions++;
                             ResponseError(ret, RxParseExceptions, retString);

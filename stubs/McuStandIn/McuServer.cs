@@ -161,6 +161,22 @@ namespace McuStandIn
         }
 
         /// <summary>
+        /// Sends a report to every connected driver unasked, as the MCU does when its state
+        /// changes.
+        /// </summary>
+        public void Send(SBM_MESSAGE msg)
+        {
+            lock (m_Clients)
+            {
+                foreach (TcpClient client in m_Clients)
+                {
+                    lock (Sync)
+                        Report(client, msg);
+                }
+            }
+        }
+
+        /// <summary>
         /// The MCU's frame: '&lt;', then hex pairs of the data length, the message number, the data
         /// and a check byte equal to the inverted XOR of the other bytes.
         /// </summary>
