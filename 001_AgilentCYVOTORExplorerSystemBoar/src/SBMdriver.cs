@@ -255,7 +255,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
             }
             catch (Exception)
             {
-                // a read that times out ends the probe
+                // a read that times out, or any other I/O error, ends the probe
                 return false;
             }
             finally
