@@ -82,9 +82,8 @@ namespace Keysight.Explorer.DigitalIF
 
             // Determine where to read from
             IntPtr memoryBlock = m_Port.GetCaptureMemoryPointer();
-            // Uses ToInt32, so the capture memory address must fit in 32 bits, as on this
-            // platform.
-            IntPtr readPointer = (IntPtr)(memoryBlock.ToInt32() + Position);
+            // Uses ToInt64, so any 64-bit capture memory address works.
+            IntPtr readPointer = (IntPtr)(memoryBlock.ToInt64() + Position);
 
             // Get the data from the capture memory into the buffer
             System.Runtime.InteropServices.Marshal.Copy(readPointer, buffer, offset, readCount);

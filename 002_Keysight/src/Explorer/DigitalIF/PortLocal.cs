@@ -53,8 +53,8 @@ namespace Keysight.Explorer.DigitalIF {
                 string eventName = string.Format("{0}{1}", eventNamePrefix, i);
                 // Auto-reset events are named prefix plus bit number, e.g. "DIF1_EVENT0" to
                 // "DIF1_EVENT31"; index i matches interrupt bit i in ClearEvents and EventMain.
-                m_waitEvents[i] = OpenNETCF.Win32.Core.CreateEvent(false, false, eventName);
-                OpenNETCF.Win32.Core.ResetEvent(m_waitEvents[i]);
+                m_waitEvents[i] = Core.CreateEvent(false, false, eventName);
+                Core.ResetEvent(m_waitEvents[i]);
             }
 
             // Prepare synchronous waiting
@@ -102,8 +102,8 @@ namespace Keysight.Explorer.DigitalIF {
                 }
             }
 
-            // Uses ToInt32, so the address arithmetic is 32-bit.
-            return (IntPtr)(((IntPtr)m_CaptureMemoryStartAddress).ToInt32() + readIndex);
+            // Uses ToInt64, so the address arithmetic is 64-bit.
+            return (IntPtr)(((IntPtr)m_CaptureMemoryStartAddress).ToInt64() + readIndex);
         }
         #endregion
 
@@ -132,10 +132,11 @@ namespace Keysight.Explorer.DigitalIF {
                     }
 
                     //Stop event thread
-                    m_eventThread.Abort();
-                    // Setting event 0 wakes the monitor's WaitForMultipleObjects so the abort can
-                    // take effect.
-                    OpenNETCF.Win32.Core.SetEvent(m_waitEvents[0]);
+                    m_closing = true;
+                    // Setting event 0 wakes the monitor's WaitForMultipleObjects so it sees
+                    // m_closing and ends.
+                    Core.SetEvent(m_waitEvents[0]);
+                    m_eventThread.Join();
 
                     // Close driver
                     m_Driver.Dispose();
@@ -241,7 +242,7 @@ namespace Keysight.Explorer.DigitalIF {
 
         #region Events
         protected override void SetInterruptMask(int intMask) {
-            WriteRegister((uint)Register.Localbus_Interrupt_mask, intMask);
+            WriteRegister(RxAddr.InterruptMask, intMask);
         }
         #endregion
 
@@ -274,12 +275,12 @@ namespace Keysight.Explorer.DigitalIF {
         public void ClearEvents(int eventMask) {
             // Clears the hardware status bits first, then resets the matching local events so a
             // stale signal does not satisfy a later wait.
-            m_Driver.WriteRegister((uint)Register.Localbus_Interrupt_status, eventMask);
+            m_Driver.WriteRegister(RxAddr.EventClear, eventMask);
 
             // Clear our local byte flags
             for (int i=0; i<m_waitEvents.Length; i++) {
                 if ((eventMask & (1<<i))!=0) {
-                    OpenNETCF.Win32.Core.ResetEvent(m_waitEvents[i]);
+                    Core.ResetEvent(m_waitEvents[i]);
                 }
             }
         }
@@ -306,7 +307,7 @@ namespace Keysight.Explorer.DigitalIF {
                 );
 
             // Subscribe our event delegate to the requested events
-            EventSubscribe(portEventDelegate, eventMask);
+            EventSubscribe(portEventDelegate, eventMask, false, null);
 
             // Create an array of wait handles
             System.Threading.WaitHandle[] waitHandles = new System.Threading.WaitHandle[abortEvent == null ? 1 : 2];
@@ -321,7 +322,7 @@ namespace Keysight.Explorer.DigitalIF {
             bool success = (waitIndex>=0) && (waitIndex<waitHandles.Length);
 
             // Unsubscribing happens before any throw so the delegate never outlives this call.
-            EventUnsubscribe(portEventDelegate);
+            EventUnsubscribe(portEventDelegate, null);
 
             if (!success) {
                 // Get error
@@ -388,17 +389,17 @@ namespace Keysight.Explorer.DigitalIF {
             const bool waitAll = false; // only wait for first signal
 
             int eventFlags, success;
-            while (true) {
+            while (!m_closing) {
                 // Wait for an event, then harvest status of all events
                 do {
-                    success = OpenNETCF.Win32.Core.WaitForMultipleObjects(m_waitEvents, waitAll, System.Threading.Timeout.Infinite);
+                    success = Core.WaitForMultipleObjects(m_waitEvents, waitAll, System.Threading.Timeout.Infinite);
                     // success is the index of the first signaled handle; the loop below then polls
                     // the later handles with zero timeout to gather every event pending at once.
                     eventFlags = 1 << success;
 
-                    if (success < m_waitEvents.Length) {
+                    if (success < m_waitEvents.Length && !m_closing) {
                         for (int i = success; i < m_waitEvents.Length; i++) {
-                            uint waitResult = (uint)OpenNETCF.Win32.Core.WaitForSingleObject(m_waitEvents[i], 0);
+                            uint waitResult = (uint)Core.WaitForSingleObject(m_waitEvents[i], 0);
                             if (waitResult == 0) {
                                 eventFlags |= 1 << i;
                             }
@@ -406,7 +407,7 @@ namespace Keysight.Explorer.DigitalIF {
                         // Signals all gathered bits together, one callback per wake.
                         SignalEvents(0, eventFlags);
                     }
-                } while (success == 0);
+                } while (success == 0 && !m_closing);
             }
         }
         #endregion
@@ -421,10 +422,10 @@ namespace Keysight.Explorer.DigitalIF {
                     }
 
                     for (int i = offset; i < offset + count; i += 2) {
-                        WriteRegister((uint)Register.Target_port_IQ_data_i_rx, data[i]);
-                        WriteRegister((uint)Register.Target_port_IQ_data_q_rx, data[i + 1]);
+                        WriteRegister(RxAddr.SimIData, data[i]);
+                        WriteRegister(RxAddr.SimQData, data[i + 1]);
                         int itrigger = (trigger && i == offset) ? 1 : 0;
-                        WriteRegister((uint)Register.Target_port_IQ_data_ready_trigin_rx, itrigger);
+                        WriteRegister(RxAddr.SimDataStrobe, itrigger);
                     }
 
                     break;
@@ -440,7 +441,7 @@ namespace Keysight.Explorer.DigitalIF {
                         } else {
                             value &= ~0x0001;
                         }
-                        WriteRegister((uint)Register.LowSpeedStreamControl, value);
+                        WriteRegister(RxAddr.SimAdcData, value);
                     }
 
                     break;
@@ -452,13 +453,13 @@ namespace Keysight.Explorer.DigitalIF {
 
                     int x = offset, remain = count;
                     while (remain > 0) {
-                        // WriteStrobeSlots gives how many pairs the hardware can take now; if it
+                        // RtsaSimulationFifoCount gives how many pairs the hardware can take now; if it
                         // reads 0 the outer loop polls again until all pairs are written, with no
                         // timeout.
-                        for (int i = ReadRegister((uint)Register.WriteStrobeSlots); remain > 0 && i > 0; remain -= 2, i--) {
-                            WriteRegister((uint)Register.Target_port_IQ_data_i_rx, data[x]);
-                            WriteRegister((uint)Register.Target_port_IQ_data_q_rx, data[x + 1]);
-                            WriteRegister((uint)Register.Target_port_IQ_data_ready_trigin_rx, 0);
+                        for (int i = ReadRegister(RxAddr.RtsaSimulationFifoCount); remain > 0 && i > 0; remain -= 2, i--) {
+                            WriteRegister(RxAddr.SimIData, data[x]);
+                            WriteRegister(RxAddr.SimQData, data[x + 1]);
+                            WriteRegister(RxAddr.SimDataStrobe, 0);
                             x += 2;
                         }
                     }

@@ -562,7 +562,7 @@ namespace Keysight.Explorer.DigitalIF
 
          double triggerDelay = 0.0;
 
-         if (chan.CaptureDataType == CaptureDataTypes.CorrectedIq ||
+         if (chan.CaptureDataType == CaptureDataTypes.ComplexIq ||
              chan.CaptureDataType == CaptureDataTypes.ComplexIqFloat ||
              chan.CaptureDataType == CaptureDataTypes.RawAdc)
          {
@@ -654,7 +654,7 @@ namespace Keysight.Explorer.DigitalIF
          int adcTrigDelay = 0;
          int adcDataDelay = 0;
          bool delayDavsUntilFirstTrigger = false;
-         if (chan.CaptureDataType == CaptureDataTypes.CorrectedIq ||
+         if (chan.CaptureDataType == CaptureDataTypes.ComplexIq ||
              chan.CaptureDataType == CaptureDataTypes.ComplexIqFloat ||
              chan.CaptureDataType == CaptureDataTypes.RawAdc)
          {
@@ -808,7 +808,7 @@ namespace Keysight.Explorer.DigitalIF
 
          // In the IQ modes the DSP path is bypassed; only ComplexIqFloat applies a floating point scale factor
 
-         if (chan.CaptureDataType == CaptureDataTypes.CorrectedIq ||
+         if (chan.CaptureDataType == CaptureDataTypes.ComplexIq ||
              chan.CaptureDataType == CaptureDataTypes.ComplexIqFloat ||
              chan.CaptureDataType == CaptureDataTypes.RawAdc)
          {

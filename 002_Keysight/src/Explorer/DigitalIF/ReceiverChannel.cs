@@ -716,7 +716,7 @@ namespace Keysight.Explorer.DigitalIF
         }
 
         private const int MaxNumTraces = 4;
-        private Receiver.ApplyMasks m_NeedApply;
+        internal Receiver.ApplyMasks m_NeedApply;
         private int m_BlockSize;
         private int m_BlocksPerCapture;
         private bool m_ContinuousMode;
