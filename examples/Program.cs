@@ -13,6 +13,7 @@ namespace Examples
             string[] rest = args.Length > 1 ? args[1..] : new string[0];
             switch (part)
             {
+                case "002": return Part002.Run(rest);
                 default:
                     Console.WriteLine("usage: Examples <part> [arguments]   (part: 001 002 003 004 005)");
                     return 2;

@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Keysight.Explorer.DigitalIF;
 using Keysight.IxbeTro.DigitalIF.FftWindows;
 using Xunit;
 
@@ -6,6 +10,61 @@ namespace Tests
 {
     public class DigitalIFTests
     {
+        private const int Timeout = 10000;
+        private const int MeasDone = (int)ReceiverEvents.MeasDone;
+
+        /// <summary>
+        /// A local port on its own simulated device ("DIFn:" with events "DIFn_EVENT0".."31"),
+        /// noting every single-register write.
+        /// </summary>
+        private class LoggingPort : PortLocal
+        {
+            public readonly List<KeyValuePair<uint, int>> Writes = new List<KeyValuePair<uint, int>>();
+
+            public LoggingPort(string device) : base(device.TrimEnd(':') + "_EVENT")
+            {
+                Connect(device);
+            }
+
+            public override void WriteRegister(uint address, int data)
+            {
+                lock (Writes)
+                    Writes.Add(new KeyValuePair<uint, int>(address, data));
+                base.WriteRegister(address, data);
+            }
+
+            public int[] WritesTo(uint address)
+            {
+                lock (Writes)
+                    return Writes.Where(w => w.Key == address).Select(w => w.Value).ToArray();
+            }
+        }
+
+        private static void StartRawCapture(IPort port, int samples, InputDataSources source)
+        {
+            port.WriteRegister(RxAddr.BlockSize, samples);
+            port.WriteRegister(RxAddr.BlocksPerCapture, 1);
+            port.WriteRegister(RxAddr.Mux, (int)source);
+            port.WriteRegister(RxAddr.Command, (int)RxFpga.CommandRegister.Bits.Start);
+        }
+
+        private static void Feed(System.IO.Stream stream, int[] words)
+        {
+            byte[] bytes = new byte[words.Length * 4];
+            Buffer.BlockCopy(words, 0, bytes, 0, bytes.Length);
+            stream.Position = 0; // the first word triggers
+            stream.Write(bytes, 0, bytes.Length);
+            stream.Flush();
+        }
+
+        private static int[] Capture(Receiver rx, int words)
+        {
+            Assert.Equal(ReceiverEvents.MeasDone, rx.WaitForEvent(ReceiverEvents.MeasDone, Timeout, null));
+            int[] data = new int[words];
+            rx.GetRawData(data, Timeout, null);
+            return data;
+        }
+
         [Fact]
         public void FftWindow_GaussianFor4Bins_GivesItsFigures()
         {
@@ -26,6 +85,280 @@ namespace Tests
             // Half the window's area lies within +-0.674 sigma, a pulse of about 91.5 samples.
             Assert.InRange(window.ComputeRtsaMinDetectablePulseWidth_samples(1, -6.0206), 89.0, 94.0);
             Assert.Equal(20 * Math.Log10(window.Gain), FftWindows.CalcFftWindowGain_dB(4.0, 1024), 9);
+        }
+
+        [Fact]
+        public void LocalPort_RegistersEventsWaitsAndDispose()
+        {
+            PortLocal port = new PortLocal();
+            try
+            {
+                port.Connect();
+                port.WriteRegister(RxAddr.TrigHoldOff, 1234);
+                Assert.Equal(1234, port.ReadRegister(RxAddr.TrigHoldOff));
+                port.Write(RxAddr.ColorMapRamAddr, 3, new[] { 7, -8, 9 });
+                int[] block = new int[3];
+                port.Read(RxAddr.ColorMapRamAddr, 3, block);
+                Assert.Equal(new[] { 7, -8, 9 }, block);
+
+                var received = new TaskCompletionSource<int>();
+                PortEventDelegate handler = (sender, args) => received.TrySetResult(args.EventFlags);
+                port.EventSubscribe(handler, MeasDone, true, null);
+                StartRawCapture(port, 4, InputDataSources.AdcData);
+                Assert.True(received.Task.Wait(Timeout));
+                Assert.Equal(MeasDone, received.Task.Result);
+                port.EventUnsubscribe(handler, null);
+
+                // MeasDone is still latched, so the wait ends as soon as it enables the bit.
+                Assert.Equal(MeasDone, port.WaitForEvent(MeasDone, Timeout, null));
+                port.ClearEvents(MeasDone);
+                Assert.Throws<TimeoutException>(() => port.WaitForEvent(MeasDone, 200, null));
+            }
+            finally
+            {
+                Assert.True(Task.Run(() => port.Dispose()).Wait(Timeout));
+            }
+        }
+
+        [Fact]
+        public void RxFpga_AppliesDirtyFieldsAndReadsThemBack()
+        {
+            using (var port = new LoggingPort("DIF2:"))
+            {
+                var fpga = new RxFpga(port);
+                fpga.Apply(false);
+                lock (port.Writes)
+                    port.Writes.Clear();
+                fpga.TrigHoldOff.Value = 77;
+                fpga.Decimator.OctavesOfDecimation = 3;
+                fpga.Decimator.EnableResampler = 1;
+                fpga.Apply(false);
+                Assert.Equal(new[] { new KeyValuePair<uint, int>(RxAddr.TrigHoldOff, 77), new KeyValuePair<uint, int>(RxAddr.Decimator, 3 | 1 << 8) }, port.Writes);
+
+                var readBack = new RxFpga(port);
+                readBack.UpdateFromHardware();
+                Assert.Equal(77, readBack.TrigHoldOff.Value);
+                Assert.Equal(3, readBack.Decimator.OctavesOfDecimation);
+                Assert.Equal(1, readBack.Decimator.EnableResampler);
+                Assert.Equal("A.01.02.00", fpga.VersionString);
+                Assert.Equal(HardwareTypes.ZC702, fpga.HardwareType);
+
+                ushort[] colorMap = Enumerable.Range(0, 256).Select(i => (ushort)(i * 257)).ToArray();
+                fpga.ApplyColorMap(colorMap);
+                int[] ram = new int[256];
+                port.Read(RxAddr.ColorMapRamAddr, 256, ram);
+                Assert.Equal(colorMap.Select(c => (int)c), ram);
+                fpga.ApplyFftWindow(new[] { 5, 6, 7 });
+                port.Read(RxAddr.FftWindowRamAddr, 4, ram);
+                Assert.Equal(new[] { 5, 6, 7, 0 }, ram.Take(4));
+            }
+        }
+
+        [Fact]
+        public void Receiver_Apply_ProgramsRatesAndPeriodicTrigger_AndRefusesWhatItCannotProgram()
+        {
+            using (var port = new LoggingPort("DIF3:"))
+            {
+                var rx = new Receiver(port);
+                rx.Channel.InputAdcSampleRate = 45e6;
+                rx.Channel.SampleRate = 4.5e6;
+                rx.Channel.TriggerSource = TriggerSources.Periodic;
+                rx.Channel.PeriodicTriggerPeriod_s = 1e-3;
+                rx.Apply();
+
+                var fpga = new RxFpga(port);
+                fpga.UpdateFromHardware();
+                // Ratio 10: three octaves, then resampling by 1.25.
+                Assert.Equal(3, fpga.Decimator.OctavesOfDecimation);
+                Assert.Equal(1, fpga.Decimator.EnableResampler);
+                Assert.Equal(1048576, fpga.CoarseTimeStep.Value);
+                // 45 ADC clocks per microsecond of 10000 ticks: 222 ticks each, 10 left over.
+                Assert.Equal(222, fpga.PeriodicTrigCoarseTimeStep.Value);
+                Assert.Equal(10, fpga.PeriodicTrigFineTimeStep.Value);
+                Assert.Equal(44, fpga.PeriodicTrigFineModulus.Value);
+                Assert.Equal(9999999, fpga.PeriodicTrigCoarseModulus.Value);
+
+                var refused = new Action<ReceiverChannel>[] {
+                    c => c.SampleRate = 50e6,
+                    c => { c.InputAdcSampleRate = 0.4e6; c.SampleRate = 0.2e6; },
+                    c => c.PeriodicTriggerPeriod_s = 0.5,
+                };
+                foreach (var setting in refused)
+                {
+                    var bad = new Receiver(port);
+                    bad.Channel.TriggerSource = TriggerSources.Periodic;
+                    setting(bad.Channel);
+                    lock (port.Writes)
+                        port.Writes.Clear();
+                    var error = Assert.Throws<ApplicationException>(() => bad.Apply());
+                    Assert.False(string.IsNullOrEmpty(error.Message));
+                    Assert.Empty(port.Writes);
+                    Assert.False(bad.Validated);
+                }
+            }
+        }
+
+        [Fact]
+        public void Receiver_CapturesSimulatedIqAdcAndRtsaStreams()
+        {
+            using (var port = new LoggingPort("DIF4:"))
+            {
+                var rx = new Receiver(port);
+                rx.Channel.BlockSize = 8;
+                rx.Channel.InputDataSource = InputDataSources.SimulatedIqData;
+                rx.Apply();
+                int[] iq = Enumerable.Range(0, 16).Select(i => i % 2 == 0 ? 1000 + i : -2000 - i).ToArray();
+                Feed(rx.SimulatedIQStream, iq);
+                rx.ClearEvents(ReceiverEvents.MeasDone);
+                rx.Start();
+                Assert.Equal(iq, Capture(rx, 16));
+                byte[] bytes = new byte[64];
+                rx.CaptureMemoryStream.Position = 0;
+                Assert.Equal(64, rx.CaptureMemoryStream.Length);
+                Assert.Equal(64, rx.CaptureMemoryStream.Read(bytes, 0, 64));
+                Assert.Equal(iq, Enumerable.Range(0, 16).Select(i => BitConverter.ToInt32(bytes, 4 * i)));
+
+                // Raw ADC capture: started first, then fed; two ADC words make one sample.
+                rx.Channel.BlockSize = 4;
+                rx.Channel.InputDataSource = InputDataSources.SimulatedAdcData;
+                rx.Channel.CaptureDataType = CaptureDataTypes.RawAdc;
+                rx.Apply();
+                rx.ClearEvents(ReceiverEvents.MeasDone);
+                rx.Start();
+                int[] adc = Enumerable.Range(1, 8).Select(i => i << 18 | i << 1).ToArray();
+                Feed(rx.SimulatedADCStream, adc);
+                Assert.Equal(adc, Capture(rx, 8));
+
+                rx.Channel.BlockSize = 8;
+                rx.Channel.FftSizeLog2 = 3;
+                rx.Channel.InputDataSource = InputDataSources.RtsaPlotterPathData;
+                rx.Channel.CaptureDataType = CaptureDataTypes.DetectorData;
+                rx.Apply();
+                int[] video = Enumerable.Range(0, 16).Select(i => i * 100 - 700).ToArray();
+                Feed(rx.SimulatedRTSAStream, video);
+                rx.ClearEvents(ReceiverEvents.MeasDone);
+                rx.Start();
+                Assert.Equal(video, Capture(rx, 16));
+                int[] detector = new int[8];
+                rx.GetDetectorData(DetectorTypes.PositivePeak, detector);
+                Assert.Equal(video.Take(8), detector);
+                Assert.Throws<ArgumentOutOfRangeException>(() => rx.GetDetectorData(DetectorTypes.Off, detector));
+            }
+        }
+
+        [Fact]
+        public void Receiver_Commands_WriteAndReadTheirBits()
+        {
+            using (var port = new LoggingPort("DIF5:"))
+            {
+                var rx = new Receiver(port);
+                var commands = new Dictionary<Action, RxFpga.CommandRegister.Bits> {
+                    { rx.Start, RxFpga.CommandRegister.Bits.Start },
+                    { rx.TriggerArm, RxFpga.CommandRegister.Bits.MeasTrigArm },
+                    { rx.Trigger, RxFpga.CommandRegister.Bits.SoftwareTrigger },
+                    { rx.RestartTraces, RxFpga.CommandRegister.Bits.RestartTraces },
+                    { rx.Stop, RxFpga.CommandRegister.Bits.ForceIdle },
+                };
+                foreach (var command in commands)
+                {
+                    command.Key();
+                    Assert.Equal((int)command.Value, rx.RxFpga.Command.Read());
+                }
+
+                const int pauseBit = 1 << 5;
+                rx.PauseFftEngine();
+                Assert.Equal(pauseBit, port.ReadRegister(RxAddr.RtsaDspControl) & pauseBit);
+                rx.Stop(); // stopping also unpauses
+                Assert.Equal(0, port.ReadRegister(RxAddr.RtsaDspControl) & pauseBit);
+
+                rx.Channel.BlockSize = 4;
+                rx.Channel.CaptureDataType = CaptureDataTypes.RawAdc;
+                rx.Apply();
+                rx.Start();
+                Assert.Equal(4, rx.GetNumSamplesReady());
+                rx.ArmSamplesReadyEvent(3);
+                Assert.Equal(1, rx.GetNumSamplesReady());
+                Assert.Equal(ReceiverEvents.SamplesReady, rx.WaitForEvent(ReceiverEvents.SamplesReady, Timeout, null));
+
+                port.WriteRegister(RxAddr.CaptureMem, 0x1234);
+                port.WriteRegister(RxAddr.PageMap, 5);
+                rx.ResetFpga();
+                Assert.Equal((int)RxFpga.CommandRegister.Bits.Reset, rx.RxFpga.Command.Read());
+                Assert.Equal(0, port.ReadRegister(RxAddr.BlockSize));
+                Assert.Equal(0x1234, port.ReadRegister(RxAddr.CaptureMem));
+                Assert.Equal(5, port.ReadRegister(RxAddr.PageMap));
+            }
+        }
+
+        [Fact]
+        public void Receiver_ProgrammableFilter_LoadsScaledTaps()
+        {
+            using (var port = new LoggingPort("DIF6:"))
+            {
+                var rx = new Receiver(port);
+                double[] real = Enumerable.Range(1, 64).Select(i => 0.8 * i / 64).ToArray();
+                double[] imag = Enumerable.Range(1, 64).Select(i => (i % 2 == 0 ? 0.6 : -0.6) * i / 64).ToArray();
+                double scaling = rx.SetProgrammableFilterCoefficients(real, imag);
+                Assert.Equal(0.999 / 1.4, scaling, 12);
+
+                int[] loads = port.WritesTo(RxAddr.ProgrammableFilterLoadCoefficientAddr);
+                Assert.Equal(3 * 66, loads.Length);
+                double[][] expected = { real, imag, real.Zip(imag, (r, i) => r + i).ToArray() };
+                for (int filter = 0; filter < 3; filter++)
+                {
+                    int[] taps = new int[64];
+                    for (int k = 0; k < 66; k++)
+                    {
+                        int load = loads[filter * 66 + k];
+                        Assert.Equal(k == 65 ? 1 : 0, load >> 28 & 1);
+                        int tap = 60 - 6 * (k / 6) + k % 6; // loaded six at a time, last six first
+                        if (tap < 64)
+                            taps[tap] = load << 15 >> 15;
+                        else
+                            Assert.Equal(0, load & 0x1ffff);
+                    }
+                    Assert.Equal(expected[filter].Select(x => (int)Math.Round(x * 65536 * scaling)), taps);
+                }
+                int[] selects = port.WritesTo(RxAddr.ProgrammableFilterControlAddr).Select(v => v >> 4 & 3).ToArray();
+                Assert.Equal(new[] { 0, 0, 0, 1, 2 }, selects);
+
+                int[] ok = new int[64];
+                int[] tooLarge = new int[64];
+                tooLarge[10] = 65536;
+                Assert.Throws<Exception>(() => rx.SetRawProgrammableFilterCoefficients(ok, ok, tooLarge));
+            }
+        }
+
+        [Fact]
+        public void AdcDelayAlignment_FindsTheMiddleOfTheGoodTapWindow()
+        {
+            using (var port = new LoggingPort("DIF7:"))
+            {
+                var rx = new Receiver(port);
+                bool outOfPhase;
+                int tapIndex;
+                AdcDelayAlignment.AlignADCDelay(rx, out outOfPhase, out tapIndex);
+                Assert.False(outOfPhase);
+                Assert.Equal((DriverWrapper.GoodTapFirst + DriverWrapper.GoodTapLast) / 2, tapIndex);
+            }
+        }
+
+        [Fact]
+        public void HwEventSubscription_SetsTheHandleUntilDisposed()
+        {
+            using (var port = new LoggingPort("DIF8:"))
+            using (var handle = new OpenNETCF.Threading.EventWaitHandle(false, OpenNETCF.Threading.EventResetMode.AutoReset))
+            {
+                HwEventSubscription subscription = port.GetHwEventSubscription(MeasDone, handle);
+                StartRawCapture(port, 4, InputDataSources.AdcData);
+                Assert.True(handle.WaitOne(Timeout));
+                Assert.Equal(MeasDone, subscription.OutMask);
+
+                subscription.Dispose();
+                port.ClearEvents(MeasDone);
+                StartRawCapture(port, 4, InputDataSources.AdcData);
+                Assert.False(handle.WaitOne(300));
+            }
         }
     }
 }

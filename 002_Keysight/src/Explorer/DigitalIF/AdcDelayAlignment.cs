@@ -217,7 +217,7 @@ namespace Keysight.Explorer.DigitalIF
 
                 var abortEvent = new AutoResetEvent(false);
                 var timeout = 1000;
-                // The wait's result is not checked, so on timeout the read proceeds anyway.
+                // The wait's result is not checked; a timeout throws TimeoutException.
                 receiver.WaitForEvent(ReceiverEvents.MeasDone, timeout, abortEvent);
                 // The buffer holds twice BlockSize ints, so 100 samples give 200 values.
                 var data = new int[receiver.Channel.BlockSize * 2];

@@ -61,8 +61,7 @@ namespace Keysight.Explorer.DigitalIF
                 // The threshold is added before the wait because the hardware count is read as
                 // relative to this total.
                 m_PreviousTotalSamplesReadyCount += threshold; // add to this first, since we have to be at least this threshold for count to come up
-                // The returned event is not checked, so a timeout falls through to a count re-read
-                // and may yield a zero-byte read.
+                // The returned event is not checked; a timeout throws TimeoutException.
                 ReceiverEvents evt = (ReceiverEvents)m_Port.WaitForEvent((int)ReceiverEvents.SamplesReady, ReadTimeout, null); // wait for a sample ready event
 
                 // get the samples ready count and recalculate

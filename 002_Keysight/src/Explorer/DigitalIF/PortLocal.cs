@@ -317,9 +317,9 @@ namespace Keysight.Explorer.DigitalIF {
             }
 
             // Index 0 is the completion event, 1 the abort handle when one is given; a timeout
-            // returns 0x102.
+            // returns 0x102, which throws TimeoutException below.
             int waitIndex = OpenNETCF.Threading.EventWaitHandle.WaitAny(waitHandles, msTimeout, false);
-            bool success = (waitIndex>=0) && (waitIndex<waitHandles.Length);
+            bool success = (waitIndex>=0) && (waitIndex<waitHandles.Length || waitIndex == 0x102);
 
             // Unsubscribing happens before any throw so the delegate never outlives this call.
             EventUnsubscribe(portEventDelegate, null);
