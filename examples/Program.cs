@@ -13,10 +13,11 @@ namespace Examples
             string[] rest = args.Length > 1 ? args[1..] : new string[0];
             switch (part)
             {
-                case "005": return Part005.Run(rest);
-                case "004": return Part004.Run(rest);
-                case "003": return Part003.Run(rest);
                 case "001": return Part001.Run(rest);
+                case "002": return Part002.Run(rest);
+                case "003": return Part003.Run(rest);
+                case "004": return Part004.Run(rest);
+                case "005": return Part005.Run(rest);
                 default:
                     Console.WriteLine("usage: Examples <part> [arguments]   (part: 001 002 003 004 005)");
                     return 2;
