@@ -11,9 +11,11 @@ namespace Examples
     {
         public static int Run(string[] args)
         {
-            using (PortLocal port = new PortLocal())
+            // With a "host:port" argument the same capture runs over a running I/O server stand-in.
+            using (PortLocal local = args.Length > 0 ? null : new PortLocal())
             {
-                port.Connect();
+                IPort port = local != null ? local : (IPort)new PortNetwork();
+                port.Connect(args.Length > 0 ? args[0] : "DIF1:");
                 Receiver receiver = new Receiver(port);
                 receiver.Channel.InputAdcSampleRate = 45e6;
                 receiver.Channel.SampleRate = 4.5e6;
@@ -35,6 +37,7 @@ namespace Examples
                     receiver.Channel.SampleRate, receiver.RxFpga.Decimator.OctavesOfDecimation);
                 for (int i = 0; i < captured.Length; i += 2)
                     Console.WriteLine("I {0,6}  Q {1,6}", captured[i], captured[i + 1]);
+                port.Disconnect();
             }
             return 0;
         }

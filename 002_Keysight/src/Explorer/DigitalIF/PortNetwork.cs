@@ -459,7 +459,7 @@ namespace Keysight.Explorer.DigitalIF {
 
 			if (portIndex > 0) {
                 String portString = hostname.Substring(portIndex + 1);
-                tcpIpPort = 5612;
+                tcpIpPort = int.Parse(portString);
                 hostname = hostname.Substring(0, portIndex);
             }
 
@@ -633,7 +633,7 @@ namespace Keysight.Explorer.DigitalIF {
             WriteRegister(0x14, result);
             m_Mutex.ReleaseMutex();
 
-			return 0;
+			return result;
         }
 
 
