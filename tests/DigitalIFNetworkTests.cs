@@ -44,21 +44,28 @@ namespace Tests
             }
         }
 
-        private static void RunConnected(bool evenPort, Action<IoServer, PortNetwork> test)
+        /// <summary>
+        /// Runs the test on a thread of its own, leaving the thread pool free for the ports' event
+        /// handlers (a test of the local port waits only a second for one).
+        /// </summary>
+        private static Task RunConnected(bool evenPort, Action<IoServer, PortNetwork> test)
         {
-            using (IoServer server = StartServer(evenPort))
+            return Task.Factory.StartNew(() =>
             {
-                var port = new PortNetwork();
-                try
+                using (IoServer server = StartServer(evenPort))
                 {
-                    port.Connect("127.0.0.1:" + server.Port);
-                    test(server, port);
+                    var port = new PortNetwork();
+                    try
+                    {
+                        port.Connect("127.0.0.1:" + server.Port);
+                        test(server, port);
+                    }
+                    finally
+                    {
+                        port.Disconnect();
+                    }
                 }
-                finally
-                {
-                    port.Disconnect();
-                }
-            }
+            }, TaskCreationOptions.LongRunning);
         }
 
         private static void StartRawCapture(IPort port, int samples, InputDataSources source)
@@ -72,9 +79,9 @@ namespace Tests
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
-        public void NetworkPort_RegistersEventsWaitsAndDisconnect(bool evenPort)
+        public Task NetworkPort_RegistersEventsWaitsAndDisconnect(bool evenPort)
         {
-            RunConnected(evenPort, (server, port) =>
+            return RunConnected(evenPort, (server, port) =>
             {
                 // The version only the server knows shows both ends agree on the byte order.
                 Assert.Equal("A.01.02.00", new RxFpga(port).VersionString);
@@ -109,9 +116,9 @@ namespace Tests
         }
 
         [Fact]
-        public void Receiver_OverTheNetwork_CapturesTheSimulatedIqSamples()
+        public Task Receiver_OverTheNetwork_CapturesTheSimulatedIqSamples()
         {
-            RunConnected(true, (server, port) =>
+            return RunConnected(true, (server, port) =>
             {
                 var rx = new Receiver(port);
                 rx.Channel.BlockSize = 8;
@@ -142,9 +149,9 @@ namespace Tests
         }
 
         [Fact]
-        public void ZynqEvalBoardMeasurePower_ReturnsTheServersReading()
+        public Task ZynqEvalBoardMeasurePower_ReturnsTheServersReading()
         {
-            RunConnected(false, (server, port) =>
+            return RunConnected(false, (server, port) =>
             {
                 port.WriteStream(SimulatedStreamType.Iq, true, new[] { 3, 4, 6, 8 });
                 StartRawCapture(port, 2, InputDataSources.SimulatedIqData);
