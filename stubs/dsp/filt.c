@@ -60,17 +60,5 @@ static int hw_taps(int type, double *h)
     return n;
 }
 
-#define REAL double
-#define VEC dsp_struct
-#define FN(x) dsp##x
-#define GROW dsp_grow
-#include "filt.inc"
-#undef REAL
-#undef VEC
-#undef FN
-#undef GROW
-#define REAL float
-#define VEC dspf_struct
-#define FN(x) dspf##x
-#define GROW dspf_grow
-#include "filt.inc"
+#define TWIN "filt.inc"
+#include "twin.h"

@@ -53,23 +53,11 @@ static int cmp_double(const void *p, const void *q)
 #define BIN(name, op) int FN(b_##name)(VEC *a, VEC *b, VEC *o) { return FN(_bin)(a, b, o, op, 0); }
 #define STAT(name, op) int FN(s_##name)(VEC *s, VEC *o) { return FN(_stat)(s, o, op); }
 
-#define REAL double
-#define VEC dsp_struct
-#define FN(x) dsp##x
-#define GROW dsp_grow
-#include "mathelem.inc"
-#include "mathedit.inc"
-#include "mathbin.inc"
-#include "mathstat.inc"
-#undef REAL
-#undef VEC
-#undef FN
-#undef GROW
-#define REAL float
-#define VEC dspf_struct
-#define FN(x) dspf##x
-#define GROW dspf_grow
-#include "mathelem.inc"
-#include "mathedit.inc"
-#include "mathbin.inc"
-#include "mathstat.inc"
+#define TWIN "mathelem.inc"
+#include "twin.h"
+#define TWIN "mathedit.inc"
+#include "twin.h"
+#define TWIN "mathbin.inc"
+#include "twin.h"
+#define TWIN "mathstat.inc"
+#include "twin.h"

@@ -429,17 +429,5 @@ static int xf_roots(const xf_cplx *c, int n, xf_cplx *r)
 	return deg;
 }
 
-#define REAL double
-#define VEC dsp_struct
-#define FN(x) dsp##x
-#define GROW dsp_grow
-#include "xform.inc"
-#undef REAL
-#undef VEC
-#undef FN
-#undef GROW
-#define REAL float
-#define VEC dspf_struct
-#define FN(x) dspf##x
-#define GROW dspf_grow
-#include "xform.inc"
+#define TWIN "xform.inc"
+#include "twin.h"
