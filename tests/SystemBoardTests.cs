@@ -246,17 +246,17 @@ namespace Tests
             Responses got = new Responses(d);
             d.SendVVSCommand(3.3);
             d.SendBackLightCommand(75);
-            d.SendPowerOnAndSuspend(0, 900, 15);
-            got.Wait<SBMPowerConfig>(c => c.m_SuspendToOffDuration == 900);
+            d.SendPowerOnSuspend(2, 1200, 20);
+            got.Wait<SBMPowerConfig>(c => c.m_SuspendToOffDuration == 1200);
             got.Clear();
             d.SendQuery(SBM_MESSAGE.VVS);
             d.SendQuery(SBM_MESSAGE.BRIGHTNESS);
             d.SendQuery(SBM_MESSAGE.POWERCONFIG);
             Assert.Equal(3.3, got.Wait<SBMVVS>().m_Voltage);
             Assert.Equal(75, got.Wait<SBMBrightness>().m_Brightness);
-            Assert.Equal(0, got.Wait<SBMPowerConfig>().m_PowerButtonOnBattery);
-            lock (m_Mcu.Sync)
-                Assert.Equal(15, m_Mcu.SuspendToOffBatteryCapacity);
+            SBMPowerConfig config = got.Wait<SBMPowerConfig>();
+            Assert.Equal(new[] { 2, 2, 1200, 20 }, new[] { config.m_PowerButtonOnBattery, config.m_PowerButtonOnExternalDC,
+                config.m_SuspendToOffDuration, config.m_SuspendToOffBatteryCapacity });
 
             Assert.True(d.ScheduleShutdown(0, 0));
             Assert.NotEqual(0u, m_Mcu.Status & (uint)SBM_STATUS.SHUTDOWN_ACTIVATED);

@@ -1568,7 +1568,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
         /// Byte counts indexed by message number: data bytes expected in replies, and data bytes
         /// sent in commands. Both tables have 17 entries, which Parse's bound of 15 keeps within.
         /// </summary>
-        private static byte[] McuMsgInDataSize = { 0, 4, 4, 12, 8, 10, 2, 4, 26, 58, 12, 20, 6, 6, 8, 0, 0 };
+        private static byte[] McuMsgInDataSize = { 0, 4, 4, 12, 8, 10, 2, 4, 26, 58, 12, 20, 6, 8, 8, 0, 0 };
         private static byte[] McuMsgOutDataSize = { 0, 0, 6, 0, 0, 2, 2, 4, 2, 2, 6, 4, 20, 6, 0, 0, 0 };
         private object m_Port;
         private object m_SendMessage;

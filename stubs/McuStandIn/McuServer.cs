@@ -430,7 +430,7 @@ namespace McuStandIn
                     Add(BatteryDate.Day, BatteryDate.Month, BatteryDate.Year);
                     break;
                 case SBM_MESSAGE.POWERCONFIG:
-                    Add(PowerButtonOnBattery, PowerButtonOnExternalDC, SuspendToOffDuration);
+                    Add(PowerButtonOnBattery, PowerButtonOnExternalDC, SuspendToOffDuration, SuspendToOffBatteryCapacity);
                     break;
                 case SBM_MESSAGE.HWID:
                     Add(HardwareIdRF, HardwareIdSB, 0, 0);
