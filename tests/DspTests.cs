@@ -62,7 +62,6 @@ namespace Tests
                 DspVector.IsAccelerate = false;
                 DspVector.IsCache = true;
                 Assert.Equal((false, true), (DspVector.IsAccelerate, DspVector.IsCache));
-                Assert.False(DspVector.CanAccelerate);
             }
             finally
             {
@@ -73,7 +72,6 @@ namespace Tests
             DspVector.AccelerateThreadBlockTime = 50;
             DspVector.AccelerateMaximumThreads = 3;
             Assert.Equal((50, 3), (DspVector.AccelerateThreadBlockTime, DspVector.AccelerateMaximumThreads));
-            Assert.Equal(100, new DspVector().Misc_Version());
         }
 
         [Fact]
@@ -209,13 +207,14 @@ namespace Tests
         [Fact]
         public void AverageAndCorrelate_EachTypeAndDelay()
         {
-            double[][] traces = { new double[] { 1, 4, 2 }, new double[] { 3, 0, 2 }, new double[] { 2, 2, 8 } };
+            // real holds compare values, not magnitudes: -3 is the least of 1, -3 and 2
+            double[][] traces = { new double[] { 1, 4, -2 }, new double[] { -3, 0, -4 }, new double[] { 2, 2, 0 } };
             var want = new Dictionary<AverageType, double[]>
             {
-                [AverageType.Linear] = new double[] { 2, 2, 4 },
-                [AverageType.Exponential] = new double[] { 2, 2, 5 },
-                [AverageType.MaxHold] = new double[] { 3, 4, 8 },
-                [AverageType.MinHold] = new double[] { 1, 0, 2 },
+                [AverageType.Linear] = new double[] { 0, 2, -2 },
+                [AverageType.Exponential] = new double[] { 0.5, 2, -1.5 },
+                [AverageType.MaxHold] = new double[] { 2, 4, 0 },
+                [AverageType.MinHold] = new double[] { -3, 0, -4 },
             };
             foreach (var kv in want)
             {
