@@ -97,9 +97,9 @@ namespace Tests
                 port.WriteRegister(RxAddr.TrigHoldOff, 1234);
                 Assert.Equal(1234, port.ReadRegister(RxAddr.TrigHoldOff));
                 port.Write(RxAddr.ColorMapRamAddr, 3, new[] { 7, -8, 9 });
-                int[] block = new int[3];
-                port.Read(RxAddr.ColorMapRamAddr, 3, block);
-                Assert.Equal(new[] { 7, -8, 9 }, block);
+                int[] block = new int[5];
+                port.Read(RxAddr.ColorMapRamAddr, 3, block, 2);
+                Assert.Equal(new[] { 0, 0, 7, -8, 9 }, block);
 
                 var received = new TaskCompletionSource<int>();
                 PortEventDelegate handler = (sender, args) => received.TrySetResult(args.EventFlags);
@@ -218,6 +218,31 @@ namespace Tests
                 Assert.Equal(64, rx.CaptureMemoryStream.Read(bytes, 0, 64));
                 Assert.Equal(iq, Enumerable.Range(0, 16).Select(i => BitConverter.ToInt32(bytes, 4 * i)));
 
+                // Captures read while they are fed after Start: the second one reads its own pairs.
+                foreach (int[] fed in new[] { new[] { 50, 51 }, new[] { 60, 61, 62, 63 } })
+                {
+                    rx.Channel.BlockSize = fed.Length / 2;
+                    rx.Apply();
+                    rx.Start();
+                    Task feed = Task.Run(() => { System.Threading.Thread.Sleep(200); Feed(rx.SimulatedIQStream, fed); });
+                    int[] read = new int[fed.Length];
+                    rx.GetRawData(read, Timeout, null);
+                    feed.Wait();
+                    Assert.Equal(fed, read);
+                }
+
+                // A negative trigger delay reads the capture from before the trigger address.
+                rx.Channel.BlockSize = 8;
+                rx.Channel.CaptureDataType = CaptureDataTypes.ComplexIq;
+                rx.Channel.TriggerDelay = -100e-6;
+                rx.Apply();
+                Assert.True(port.ReadRegister(RxAddr.TrigDelay) < 0);
+                Feed(rx.SimulatedIQStream, iq);
+                rx.ClearEvents(ReceiverEvents.MeasDone);
+                rx.Start();
+                Assert.Equal(iq, Capture(rx, 16));
+                rx.Channel.TriggerDelay = 0;
+
                 // Raw ADC capture: started first, then fed; two ADC words make one sample.
                 rx.Channel.BlockSize = 4;
                 rx.Channel.InputDataSource = InputDataSources.SimulatedAdcData;
@@ -287,6 +312,8 @@ namespace Tests
                 Assert.Equal(0, port.ReadRegister(RxAddr.BlockSize));
                 Assert.Equal(0x1234, port.ReadRegister(RxAddr.CaptureMem));
                 Assert.Equal(5, port.ReadRegister(RxAddr.PageMap));
+                rx.Apply(); // a reset leaves every setting to be applied again
+                Assert.Equal(4, port.ReadRegister(RxAddr.BlockSize));
             }
         }
 

@@ -252,15 +252,18 @@ namespace Keysight.Explorer.DigitalIF
         }
 
         // One capture of BlockSize x BlocksPerCapture samples of 8 bytes, written from
-        // TrigAddrOffset on, from the source Mux selects.
+        // TrigAddrOffset on (a negative TrigDelay steps that back by 8 bytes a sample, wrapping
+        // in the capture memory, as a pre-trigger capture lies), from the source Mux selects.
+        // The samples-ready count stays relative to every threshold written since open or reset.
         private void StartCapture()
         {
             m_Capturing = true;
             m_CaptureSource = Get(RxAddr.Mux) & 0xf;
             m_CaptureSamples = Math.Max(0L, (long)Get(RxAddr.BlockSize) * Get(RxAddr.BlocksPerCapture));
-            m_CaptureOffset = (uint)Get(RxAddr.TrigAddrOffset);
+            m_CaptureOffset = Get(RxAddr.TrigAddrOffset) + 8L * Math.Min(0, Get(RxAddr.TrigDelay));
+            if (m_CaptureOffset < 0)
+                m_CaptureOffset += m_CaptureMemorySize;
             m_CapturedWords = 0;
-            m_ThresholdTotal = 0;
             m_ThresholdArmed = false;
             if (m_CaptureSamples == 0)
                 CompleteCapture();

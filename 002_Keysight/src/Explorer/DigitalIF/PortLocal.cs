@@ -162,8 +162,9 @@ namespace Keysight.Explorer.DigitalIF {
         }
         public void Read(uint address, int length, int[] data, int offset) {
             if (length <= 0) { return; }
-            // The offset argument is not passed on; data is filled from its start.
-            m_Driver.Read(address, (uint)length, data);
+            int[] words = new int[length];
+            m_Driver.Read(address, (uint)length, words);
+            Array.Copy(words, 0, data, offset, length);
         }
         public void Read(uint address, uint length, byte[] data) {
             if (length <= 0) { return; }

@@ -463,7 +463,7 @@ namespace Keysight.Explorer.DigitalIF
             SetRtsaDspPathRegisters();
             SetRtsaPlotterPathRegisters();
 
-            m_RxFpga.Apply(port, force);
+            m_RxFpga.Apply(port, force || m_NeedApply == ApplyMasks.ApplyAll);
 
             // Clear the masks so the unneeded commands are not executed in the future
             m_NeedApply = 0;
