@@ -48,11 +48,12 @@ namespace Tests
             port.WriteRegister(RxAddr.Command, (int)RxFpga.CommandRegister.Bits.Start);
         }
 
-        private static void Feed(System.IO.Stream stream, int[] words)
+        private static void Feed(System.IO.Stream stream, int[] words, bool trigger = true)
         {
             byte[] bytes = new byte[words.Length * 4];
             Buffer.BlockCopy(words, 0, bytes, 0, bytes.Length);
-            stream.Position = 0; // the first word triggers
+            if (trigger)
+                stream.Position = 0; // the first word triggers
             stream.Write(bytes, 0, bytes.Length);
             stream.Flush();
         }
@@ -218,13 +219,26 @@ namespace Tests
                 Assert.Equal(64, rx.CaptureMemoryStream.Read(bytes, 0, 64));
                 Assert.Equal(iq, Enumerable.Range(0, 16).Select(i => BitConverter.ToInt32(bytes, 4 * i)));
 
-                // Captures read while they are fed after Start: the second one reads its own pairs.
-                foreach (int[] fed in new[] { new[] { 50, 51 }, new[] { 60, 61, 62, 63 } })
+                // Captures read while they are fed after Start, each reading its own pairs: one
+                // arrives in two parts 200 ms apart (no trigger on the second), the last follows a reset.
+                var captures = new[] { new[] { new[] { 70, 71, 72, 73 }, new[] { 74, 75, 76, 77 } },
+                    new[] { new[] { 50, 51 } }, new[] { new[] { 60, 61, 62, 63 } }, new[] { new[] { 80, 81, 82, 83 } } };
+                foreach (int[][] parts in captures)
                 {
+                    if (parts == captures.Last())
+                        rx.ResetFpga();
+                    int[] fed = parts.SelectMany(part => part).ToArray();
                     rx.Channel.BlockSize = fed.Length / 2;
                     rx.Apply();
                     rx.Start();
-                    Task feed = Task.Run(() => { System.Threading.Thread.Sleep(200); Feed(rx.SimulatedIQStream, fed); });
+                    Task feed = Task.Run(() =>
+                    {
+                        foreach (int[] part in parts)
+                        {
+                            System.Threading.Thread.Sleep(200);
+                            Feed(rx.SimulatedIQStream, part, part == parts[0]);
+                        }
+                    });
                     int[] read = new int[fed.Length];
                     rx.GetRawData(read, Timeout, null);
                     feed.Wait();
@@ -297,13 +311,14 @@ namespace Tests
                 Assert.Equal(0, port.ReadRegister(RxAddr.RtsaDspControl) & pauseBit);
 
                 rx.Channel.BlockSize = 4;
-                rx.Channel.CaptureDataType = CaptureDataTypes.RawAdc;
+                rx.Channel.InputDataSource = InputDataSources.SimulatedIqData;
                 rx.Apply();
                 rx.Start();
-                Assert.Equal(4, rx.GetNumSamplesReady());
                 rx.ArmSamplesReadyEvent(3);
-                Assert.Equal(1, rx.GetNumSamplesReady());
+                Task feed = Task.Run(() => Feed(rx.SimulatedIQStream, new[] { 1, 2, 3, 4, 5, 6, 7, 8 }));
                 Assert.Equal(ReceiverEvents.SamplesReady, rx.WaitForEvent(ReceiverEvents.SamplesReady, Timeout, null));
+                feed.Wait();
+                Assert.Equal(1, rx.GetNumSamplesReady());
 
                 port.WriteRegister(RxAddr.CaptureMem, 0x1234);
                 port.WriteRegister(RxAddr.PageMap, 5);

@@ -39,7 +39,7 @@ namespace Keysight.Explorer.DigitalIF
         private int m_CaptureSource;
         private long m_CaptureSamples, m_CapturedWords;
         private long m_CaptureOffset;
-        private long m_ThresholdTotal;
+        private long m_ThresholdTotal, m_SamplesToReady;
         private bool m_ThresholdArmed;
         private bool m_FilterLoadPending;
 
@@ -171,6 +171,7 @@ namespace Keysight.Explorer.DigitalIF
                         break;
                     case RxAddr.SamplesReadyThreshold:
                         m_ThresholdTotal += data;
+                        m_SamplesToReady = data;
                         m_ThresholdArmed = true;
                         break;
                     case RxAddr.ProgrammableFilterLoadCoefficientAddr:
@@ -231,7 +232,6 @@ namespace Keysight.Explorer.DigitalIF
             m_IqFifo.Clear();
             m_AdcFifo.Clear();
             m_CapturedWords = 0;
-            m_ThresholdTotal = 0;
             m_ThresholdArmed = false;
             m_FilterLoadPending = false;
         }
@@ -254,7 +254,9 @@ namespace Keysight.Explorer.DigitalIF
         // One capture of BlockSize x BlocksPerCapture samples of 8 bytes, written from
         // TrigAddrOffset on (a negative TrigDelay steps that back by 8 bytes a sample, wrapping
         // in the capture memory, as a pre-trigger capture lies), from the source Mux selects.
-        // The samples-ready count stays relative to every threshold written since open or reset.
+        // The samples-ready count is the samples captured less every threshold written since open
+        // (a reset keeps that total, as the reader's running total is kept); a threshold t arms
+        // SamplesReady for when t more samples have been captured after it is written.
         private void StartCapture()
         {
             m_Capturing = true;
@@ -334,7 +336,8 @@ namespace Keysight.Explorer.DigitalIF
                 return;
             }
             Marshal.WriteInt32(m_CaptureMemory, (int)offset, value);
-            m_CapturedWords++;
+            if (++m_CapturedWords % 2 == 0)
+                m_SamplesToReady--;
             CheckSamplesReady();
             if (m_CapturedWords == 2 * m_CaptureSamples)
                 CompleteCapture();
@@ -342,7 +345,7 @@ namespace Keysight.Explorer.DigitalIF
 
         private void CheckSamplesReady()
         {
-            if (m_ThresholdArmed && m_CapturedWords / 2 >= m_ThresholdTotal)
+            if (m_ThresholdArmed && m_SamplesToReady <= 0)
             {
                 m_ThresholdArmed = false;
                 SetStatus(ReceiverEvents.SamplesReady);
