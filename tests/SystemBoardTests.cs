@@ -267,12 +267,15 @@ namespace Tests
         {
             SBMdriver d = Connect();
             StringWriter text = new StringWriter();
-            SBMShow show = new SBMShow(d, TextWriter.Synchronized(text));
+            TextWriter writer = TextWriter.Synchronized(text); // its writes lock the writer itself
+            SBMShow show = new SBMShow(d, writer);
             show.Enable(true);
             Task query = Task.Run(() => { Thread.Sleep(200); d.SendQuery(SBM_MESSAGE.MCUVERSION); });
             show.WaitForResponse(SBM_MESSAGE.MCUVERSION);
             query.Wait();
-            string shown = text.ToString();
+            string shown;
+            lock (writer)
+                shown = text.ToString();
             Assert.Contains("MCU Version", shown);
             Assert.Contains("  Main Software: 1.25", shown);
             Assert.Contains("  Boot Build:    2014-11-03", shown);
@@ -282,9 +285,12 @@ namespace Tests
             got.Wait<SBMBatteryInfo>();
             got.Wait<SBMHardwareID>();
             show.Enable(false);
-            int from = text.ToString().Length;
+            int from;
+            lock (writer)
+                from = text.ToString().Length;
             show.ShowLast();
-            shown = text.ToString().Substring(from);
+            lock (writer)
+                shown = text.ToString().Substring(from);
             Assert.Contains("MCU STATUS", shown);
             Assert.Contains(string.Format("  RF Board1:      {0} C", m_Mcu.Temperatures[2]), shown);
             Assert.Contains("  Brightness " + m_Mcu.Brightness, shown);
