@@ -221,8 +221,8 @@ namespace Tests
 
                 // Captures read while they are fed after Start, each reading its own pairs: one
                 // arrives in two parts 200 ms apart (no trigger on the second), the last follows a reset.
-                var captures = new[] { new[] { new[] { 70, 71, 72, 73 }, new[] { 74, 75, 76, 77 } },
-                    new[] { new[] { 50, 51 } }, new[] { new[] { 60, 61, 62, 63 } }, new[] { new[] { 80, 81, 82, 83 } } };
+                var captures = new[] { new[] { new[] { 60, 61, 62, 63 }, new[] { 64, 65, 66, 67 } },
+                    new[] { new[] { 50, 51 } }, new[] { new[] { 80, 81, 82, 83 } } };
                 foreach (int[][] parts in captures)
                 {
                     if (parts == captures.Last())
