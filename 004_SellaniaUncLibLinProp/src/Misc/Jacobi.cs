@@ -596,9 +596,12 @@ namespace Sellania.UncLib.LinProp.Misc
             int n = ids.Length;
 
             Input[] ret = new Input[n];
-            for (int i = 0; i < n; i++)
+            lock (InputLock)
             {
-                ret[i] = LookUpTableInputs[ids[i]];
+                for (int i = 0; i < n; i++)
+                {
+                    ret[i] = LookUpTableInputs[ids[i]];
+                }
             }
 
             return ret;
