@@ -136,7 +136,7 @@ namespace Agilent.Physics
                 // Thrown before any parsing, so a missing file changes no property.
                 throw new Exception(string.Format("{0} does not exist", filename));
             }
-            StreamReader sr = File.OpenText(filename);
+            using StreamReader sr = File.OpenText(filename);
             String line;
 
             while ((line = sr.ReadLine()) != null)
@@ -152,7 +152,7 @@ namespace Agilent.Physics
                     ParsePropertyFromString(name, val);
                 }
             }
-            // Not reached if ParsePropertyFromString throws, in which case the reader stays open.
+            // If ParsePropertyFromString throws, the using declaration still closes the reader.
             sr.Close();
         }
     };

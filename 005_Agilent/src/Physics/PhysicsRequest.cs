@@ -137,8 +137,8 @@ namespace Agilent.Physics
 		{
 			if(filename != null)
 			{
-				// If WriteLine throws, the writer is not closed and the file handle stays open.
-				TextWriter tw = new StreamWriter(new FileStream(filename,FileMode.Create));
+				// If WriteLine throws, the using declaration still closes the writer and the file.
+				using TextWriter tw = new StreamWriter(new FileStream(filename,FileMode.Create));
 				tw.WriteLine(this.ToString());
 				tw.Close();
 			}
@@ -150,7 +150,7 @@ namespace Agilent.Physics
 			if(File.Exists(filename) == false)
 				throw new System.Exception(string.Format("{0} does not exist",filename));
 
-			StreamReader reader = File.OpenText(filename);
+			using StreamReader reader = File.OpenText(filename);
 			string line;
 			while((line = reader.ReadLine()) != null)
 			{
@@ -168,7 +168,7 @@ namespace Agilent.Physics
 				}			
 				
 			}
-			// If parsing throws, this Close is skipped and the reader stays open.
+			// If parsing throws, the using declaration still closes the reader.
 			reader.Close();
 
 

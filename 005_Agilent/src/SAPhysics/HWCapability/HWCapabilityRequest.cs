@@ -101,8 +101,9 @@ namespace Agilent.SAPhysics.HWCapability
         {
             // Runs synchronously on the caller's thread and ignores ASAP; with no subscribers
             // nothing is computed.
-            if (completeEvent != null)
-                completeEvent(this, CalcCompleteEventArgs());
+            CompleteEventHandler handler = completeEvent;
+            if (handler != null)
+                handler(this, CalcCompleteEventArgs());
         }
 
 
