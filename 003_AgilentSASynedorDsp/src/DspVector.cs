@@ -1189,6 +1189,14 @@ namespace Agilent.SA.SynedorDsp
                     newData = Marshal.AllocHGlobal(byteCount * sizeof(float));
                 }
 
+                // Keep the old contents that fit in the new block
+                int keep = Math.Min(old_pts * ((old_cplx == 1) ? 2 : 1), byteCount);
+
+                if (dsp.data != IntPtr.Zero && newData != IntPtr.Zero && keep > 0)
+                {
+                    unsafe { Buffer.MemoryCopy((void*)dsp.data, (void*)newData, keep * sizeof(float), keep * sizeof(float)); }
+                }
+
                 // Free allocated data
                 if (dsp.data != IntPtr.Zero && v._dataPtr != dsp.data)
                 {
@@ -1196,7 +1204,7 @@ namespace Agilent.SA.SynedorDsp
                     Marshal.FreeHGlobal(dsp.data);
                 }
 
-                // Only the new block is handed back. Nothing from the old buffer is copied here.
+                // The new block, holding the old contents, is handed back.
                 dsp.data = newData;
             }
             else
@@ -1323,6 +1331,13 @@ namespace Agilent.SA.SynedorDsp
                     newData = Marshal.AllocHGlobal(byteCount * sizeof(double));
                 }
 
+                int keep = Math.Min(old_pts * ((old_cplx == 1) ? 2 : 1), byteCount);
+
+                if (dsp.data != IntPtr.Zero && newData != IntPtr.Zero && keep > 0)
+                {
+                    unsafe { Buffer.MemoryCopy((void*)dsp.data, (void*)newData, keep * sizeof(double), keep * sizeof(double)); }
+                }
+
                 // Free allocated data
                 if (dsp.data != IntPtr.Zero && v._dataPtr != dsp.data)
                 {
@@ -1343,12 +1358,19 @@ namespace Agilent.SA.SynedorDsp
                     byteCount *= 2;
                 }
 
-                // If these structures have data in common with a vector
-                // then re-calling ReAllocHGlobal will result in AutoApplication
-                // being terminated.
-                dsp.data = Marshal.ReAllocHGlobal(
-                    dsp.data,
-                    new IntPtr(byteCount * sizeof(double)));
+                if (dsp.data != IntPtr.Zero)
+                {
+                    // If these structures have data in common with a vector
+                    // then re-calling ReAllocHGlobal will result in AutoApplication
+                    // being terminated.
+                    dsp.data = Marshal.ReAllocHGlobal(
+                        dsp.data,
+                        new IntPtr(byteCount * sizeof(double)));
+                }
+                else
+                {
+                    dsp.data = Marshal.AllocHGlobal(byteCount * sizeof(double));
+                }
             }
         }
 
