@@ -2133,9 +2133,9 @@ namespace Agilent.SA.SynedorDsp
                         _length = newData.Length;
                     }
 
-                    // dsp.alloc elements are copied, which is the full buffer size and not just
-                    // the points in use.
-                    Marshal.Copy(dsp.data, newData, 0, dsp.alloc);
+                    // dsp.alloc elements are copied to where the vector starts, which is the full
+                    // buffer size and not just the points in use.
+                    Marshal.Copy(dsp.data, newData, _offset, dsp.alloc);
                     _data = newData;
                     // The native block came from AllocHGlobal in a callback, so FreeHGlobal is the
                     // matching release.
@@ -2205,7 +2205,7 @@ namespace Agilent.SA.SynedorDsp
                         _length = newData.Length;
                     }
 
-                    Marshal.Copy(dsp.data, newData, 0, dsp.alloc);
+                    Marshal.Copy(dsp.data, newData, _offset, dsp.alloc);
                     _data = newData;
                     Marshal.FreeHGlobal(dsp.data);
                     dsp.alloc = 0;
