@@ -370,6 +370,11 @@ namespace Tests
             Check(r, true, 1, 3, 2, 4);
             r.Unary_Mag(Vec(t, true, 3, 4));
             Check(r, false, 5);
+            var acc = Vec(t, false, 1, 2);
+            acc.Binary_Add(acc, Vec(t, false, 3, 5));
+            Check(acc, false, 4, 7);
+            r.Binary_Multiply(acc, acc);
+            Check(r, false, 16, 49);
             Assert.Throws<ArithmeticException>(() => r.Binary_Add(Vec(t, false, 1, 2), Vec(t, false, 1)));
             Assert.Throws<ArithmeticException>(() => r.Binary_Divide(Vec(t, false, 1), Vec(t, false, 0)));
 

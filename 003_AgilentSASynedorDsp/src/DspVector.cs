@@ -2070,8 +2070,12 @@ namespace Agilent.SA.SynedorDsp
         {
             IntPtr dataPtr = IntPtr.Zero;
 
-            // Pin the managed data so the DSP library can work on it directly
-            _handle = GCHandle.Alloc(_data, GCHandleType.Pinned);
+            // Pin the managed data so the DSP library can work on it directly; a vector given twice
+            // to one call (as destination and source) is pinned once
+            if (!_handle.IsAllocated || _handle.Target != _data)
+            {
+                _handle = GCHandle.Alloc(_data, GCHandleType.Pinned);
+            }
             // The pinned address is taken once per call. _offset is added in float units, so an
             // offset of 10 moves the pointer 40 bytes.
             float* basePtr = (float*)_handle.AddrOfPinnedObject().ToPointer();
@@ -2097,6 +2101,12 @@ namespace Agilent.SA.SynedorDsp
         {
             // The vector is unregistered first, so no later callback can match it.
             RemoveDspVector((int)dsp.extra);
+
+            // A vector given twice to one call was already taken back from its first structure
+            if (!_handle.IsAllocated)
+            {
+                return;
+            }
 
             // Shape and delta are always taken from the library's result, even when the buffer was
             // kept.
@@ -2154,8 +2164,12 @@ namespace Agilent.SA.SynedorDsp
         {
             IntPtr dataPtr = IntPtr.Zero;
 
-            // Pin the managed data so the DSP library can work on it directly
-            _handle = GCHandle.Alloc(_data, GCHandleType.Pinned);
+            // Pin the managed data so the DSP library can work on it directly; a vector given twice
+            // to one call (as destination and source) is pinned once
+            if (!_handle.IsAllocated || _handle.Target != _data)
+            {
+                _handle = GCHandle.Alloc(_data, GCHandleType.Pinned);
+            }
             // This is the double twin of the float overload; _offset is added in 8-byte units.
             double* basePtr = (double*)_handle.AddrOfPinnedObject().ToPointer();
             dataPtr = new IntPtr(basePtr + _offset);
@@ -2173,6 +2187,11 @@ namespace Agilent.SA.SynedorDsp
         internal void DspToVector(ref dsp_struct dsp)
         {
             RemoveDspVector((int)dsp.extra);
+
+            if (!_handle.IsAllocated)
+            {
+                return;
+            }
 
             _isComplex = dsp.complex != 0;
             _points = dsp.points;
@@ -2212,7 +2231,7 @@ namespace Agilent.SA.SynedorDsp
                 }
             }
 
-            // Unpinning is unconditional and matches the GCHandle.Alloc in DspFromVector.
+            // Unpinning matches the GCHandle.Alloc in DspFromVector.
             _handle.Free();
         }
 
