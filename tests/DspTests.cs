@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Agilent.Common.MemoryManager;
 using Agilent.SA.SynedorDsp;
 using Xunit;
@@ -9,6 +10,25 @@ namespace Tests
 {
     public class DspTests
     {
+        // True when the vector made and given to use is free for the collector after the call, that
+        // is neither left pinned nor left registered.
+        internal static bool Released(Func<DspVector> make, Action<DspVector> use)
+        {
+            WeakReference used = Use(make, use);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            return !used.IsAlive;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static WeakReference Use(Func<DspVector> make, Action<DspVector> use)
+        {
+            DspVector v = make();
+            use(v);
+            return new WeakReference(v);
+        }
+
         [Fact]
         public void Vector_HoldsArraysAndSegments_ConvertsKeepingValues_AndClears()
         {
@@ -130,6 +150,8 @@ namespace Tests
             double[] step = Enumerable.Range(0, 40).Select(i => i < 10 ? 0.0 : 1.0).ToArray();
             double[] avg = Blocks(step, 25, (s, o, st) => o.DigFilter_Fir(s, new DspVector(new double[] { 0.25, 0.25, 0.25, 0.25 }), st));
             Near(new double[] { 0, 0.25, 0.5, 0.75, 1, 1 }, Slice(avg, 9, 6), 1e-12);
+            Assert.True(DspTests.Released(() => new DspVector(step), s => New(typeof(double)).DigFilter_Fir(s, new DspVector(new double[] { 1 }), New(typeof(double)))));
+            Assert.True(DspTests.Released(() => new DspVector(new double[] { 1 }), c => New(typeof(double)).DigFilter_Fir(new DspVector(step), c, New(typeof(double)))));
 
             double[] dec = Blocks(avg, 25, (s, o, st) => o.DigFilter_Decimate(s, 3, st));
             Near(Enumerable.Range(0, 14).Select(i => avg[3 * i]).ToArray(), dec, 0);
@@ -431,6 +453,8 @@ namespace Tests
             r.Stat_Peak(peaks, PeakType.NextLeft, 3);
             Check(r, false, 3, 1);
 
+            Assert.True(DspTests.Released(() => Vec(t, false, 1, 2), x => r.Stat_Mean(x)));
+            Assert.True(DspTests.Released(() => Vec(t, false, 1, 2), x => r.Stat_Histogram(x, 0, 2, 4)));
             Assert.Throws<ArithmeticException>(() => r.Stat_Mean(new DspVector(t)));
             Assert.Throws<ArithmeticException>(() => r.Stat_SampleVariance(Vec(t, false, 1)));
         }
@@ -627,6 +651,7 @@ namespace Tests
             var windowed = new DspVector(typeof(double), false, 9);
             windowed.Create_ResampleCosine(Vec(typeof(double), false, 2, 0.5, 0.5));
             Near(new double[] { 0, -0.0311, 0, 0.5434, 1, 0.5434, 0, -0.0311, 0 }, windowed);
+            Assert.True(DspTests.Released(() => Vec(typeof(double), false, 2, 0.5, 0.5), c => windowed.Create_ResampleCosine(c)));
             var power = new DspVector(typeof(double), false, 9);
             power.Create_ResamplePowerCosine(Vec(typeof(double), false, 2, 2));
             Near(Values(windowed), power);

@@ -3127,6 +3127,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspc_rsmp_cos(ref ldsp, ref lsource);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
             else if (_type == typeof(float))
             {
@@ -3140,6 +3141,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfc_rsmp_cos(ref ldsp, ref lsource);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
 
             if (apistatus < 0)
@@ -3163,6 +3165,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspc_rsmp_pcos(ref ldsp, ref lsource);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
             else if (_type == typeof(float))
             {
@@ -3176,6 +3179,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfc_rsmp_pcos(ref ldsp, ref lsource);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
 
             if (apistatus < 0)
@@ -4814,6 +4818,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dlbDelegate(ref lsource, ref ldsp);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
             else if (_type == typeof(float))
             {
@@ -4827,6 +4832,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = fltDelegate(ref lsource, ref ldsp);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
 
             if (apistatus < 0)
@@ -4860,6 +4866,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dsps_hist(ref lsource, ref ldsp, start, delta, points);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
             else if (_type == typeof(float))
             {
@@ -4873,6 +4880,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfs_hist(ref lsource, ref ldsp, FltVal(start), FltVal(delta), points);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
 
             if (apistatus < 0)
@@ -4936,6 +4944,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dsps_pcsolve(ref lsource, ref ldsp, guess_re, guess_im);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
             else if (_type == typeof(float))
             {
@@ -4949,6 +4958,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfs_pcsolve(ref lsource, ref ldsp, FltVal(guess_re), FltVal(guess_im));
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
 
             if (apistatus < 0)
@@ -4972,6 +4982,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dsps_peak(ref lsource, ref ldsp, (int)flags, loc);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
             else if (_type == typeof(float))
             {
@@ -4985,6 +4996,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfs_peak(ref lsource, ref ldsp, (int)flags, loc);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
 
             if (apistatus < 0)
@@ -5008,6 +5020,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dsps_peval(ref lsource, ref ldsp, x);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
             else if (_type == typeof(float))
             {
@@ -5021,6 +5034,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfs_peval(ref lsource, ref ldsp, FltVal(x));
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
 
             if (apistatus < 0)
@@ -5059,6 +5073,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dsps_psolve(ref lsource, ref ldsp, guess);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
             else if (_type == typeof(float))
             {
@@ -5072,6 +5087,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfs_psolve(ref lsource, ref ldsp, FltVal(guess));
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
 
             if (apistatus < 0)
@@ -5272,8 +5288,9 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspd_deci(ref lsource, ref ldsp, deci, ref lstate);
 
                 DspToVector(ref ldsp);
-                // State is converted back right after the output, so history the library grew or
-                // replaced is kept.
+                source.DspToVector(ref lsource);
+                // State is converted back as well, so history the library grew or replaced is
+                // kept.
                 state.DspToVector(ref lstate);
             }
             else if (_type == typeof(float))
@@ -5291,6 +5308,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfd_deci(ref lsource, ref ldsp, deci, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
                 state.DspToVector(ref lstate);
             }
 
@@ -5325,6 +5343,8 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspd_fir(ref lsource, ref ldsp, ref lcoef, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
+                coef.DspToVector(ref lcoef);
                 state.DspToVector(ref lstate);
             }
             else if (_type == typeof(float))
@@ -5345,6 +5365,8 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfd_fir(ref lsource, ref ldsp, ref lcoef, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
+                coef.DspToVector(ref lcoef);
                 state.DspToVector(ref lstate);
             }
 
@@ -5375,6 +5397,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspd_hwfilt(ref lsource, ref ldsp, (int)type, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
                 state.DspToVector(ref lstate);
             }
             else if (_type == typeof(float))
@@ -5392,6 +5415,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfd_hwfilt(ref lsource, ref ldsp, (int)type, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
                 state.DspToVector(ref lstate);
             }
 
@@ -5428,6 +5452,8 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspd_rsmp(ref lsource, ref ldsp, (int)flags, ref lcoef, ratio, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
+                coef.DspToVector(ref lcoef);
                 state.DspToVector(ref lstate);
             }
             else if (_type == typeof(float))
@@ -5448,6 +5474,8 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfd_rsmp(ref lsource, ref ldsp, (int)flags, ref lcoef, FltVal(ratio), ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
+                coef.DspToVector(ref lcoef);
                 state.DspToVector(ref lstate);
             }
 
@@ -5480,6 +5508,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspd_rsmp2(ref lsource, ref ldsp, (int)flags, (int)type, ratio, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
                 state.DspToVector(ref lstate);
             }
             else if (_type == typeof(float))
@@ -5498,6 +5527,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfd_rsmp2(ref lsource, ref ldsp, (int)flags, (int)type, FltVal(ratio), ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
                 state.DspToVector(ref lstate);
             }
 
@@ -5534,6 +5564,8 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspd_sfir(ref lsource, ref ldsp, ref lcoef, IntVal(odd), IntVal(anti), ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
+                coef.DspToVector(ref lcoef);
                 state.DspToVector(ref lstate);
             }
             else if (_type == typeof(float))
@@ -5554,6 +5586,8 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfd_sfir(ref lsource, ref ldsp, ref lcoef, IntVal(odd), IntVal(anti), ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
+                coef.DspToVector(ref lcoef);
                 state.DspToVector(ref lstate);
             }
 
@@ -5591,6 +5625,8 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspd_sfir_deci(ref lsource, ref ldsp, ref lcoef, IntVal(odd), IntVal(anti), deci, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
+                coef.DspToVector(ref lcoef);
                 state.DspToVector(ref lstate);
             }
             else if (_type == typeof(float))
@@ -5611,6 +5647,8 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfd_sfir_deci(ref lsource, ref ldsp, ref lcoef, IntVal(odd), IntVal(anti), deci, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
+                coef.DspToVector(ref lcoef);
                 state.DspToVector(ref lstate);
             }
 
