@@ -433,6 +433,10 @@ namespace Tests
                 Check(r, false, expected);
             }
 
+            var other = new DspVector(t == typeof(float) ? typeof(double) : typeof(float));
+            other.Stat_Mean(s);
+            Check(other, false, 5);
+
             r.Stat_Mean(Vec(t, true, 1, 2, 3, 6));
             Check(r, true, 2, 4);
 

@@ -2664,9 +2664,11 @@ namespace Agilent.SA.SynedorDsp
 
         private void Binary_Impl(Binary_DblDelegate dlbDelegate, Binary_FltDelegate fltDelegate, DspVector source1, DspVector source2)
         {
+            ArrayCheck3(source1, source2);
+
             int apistatus = 0;
-            // The precision is chosen from this vector's _type. Both sources must hold the same
-            // element type, because DspFromVector reads _data as that type.
+            // The precision is chosen from this vector's _type. ArrayCheck3 has brought both
+            // sources to the same element type, because DspFromVector reads _data as that type.
             if (_type == typeof(double))
             {
                 dsp_struct ldsp;
@@ -2773,6 +2775,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Binary_AverageAdd(DspVector source1, DspVector source2, double scale)
         {
+            ArrayCheck3(source1, source2);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -2834,6 +2838,8 @@ namespace Agilent.SA.SynedorDsp
             CubicSplineType ltype,
             CubicSplineType rtype)
         {
+            ArrayCheck3(source1, source2);
+
             int apistatus = 0;
             if (this._type == typeof(double))
             {
@@ -3114,6 +3120,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Create_ResampleCosine(DspVector source)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -3152,6 +3160,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Create_ResamplePowerCosine(DspVector source)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4245,6 +4255,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Inplace_WindowCosine(DspVector source)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4508,6 +4520,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Misc_Append(DspVector source)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4547,6 +4561,8 @@ namespace Agilent.SA.SynedorDsp
 
         public int Misc_Compare(DspVector source, double delta)
         {
+            ArrayCheck2(source);
+
             int result = 0;
             int apistatus = 0;
             if (_type == typeof(double))
@@ -4589,6 +4605,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Misc_Copy(DspVector source)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4627,6 +4645,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Misc_InsertSubVector(DspVector source, int start, int pts, int out_offset)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4668,6 +4688,8 @@ namespace Agilent.SA.SynedorDsp
                 DspVector source3, DspVector source4,
                 InterpType flags)
         {
+            ArrayCheck5(source1, source2, source3, source4);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4803,6 +4825,8 @@ namespace Agilent.SA.SynedorDsp
 
         private void Stat_Impl(DspVector source, Stat_DblDelegate dlbDelegate, Stat_FltDelegate fltDelegate)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4853,6 +4877,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Stat_Histogram(DspVector source, double start, double delta, int points)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4931,6 +4957,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Stat_PolyComplexSolve(DspVector source, double guess_re, double guess_im)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4969,6 +4997,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Stat_Peak(DspVector source, PeakType flags, int loc)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5007,6 +5037,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Stat_PolyEvaluate(DspVector source, double x)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5060,6 +5092,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Stat_PolySolve(DspVector source, double guess)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5128,6 +5162,8 @@ namespace Agilent.SA.SynedorDsp
 
         private void Unary_Impl(DspVector source, Unary_DblDelegate dlbDelegate, Unary_FltDelegate fltDelegate)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
 
             if (_type == typeof(double))
@@ -5189,6 +5225,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Unary_SubVector(DspVector source, int start, int pts)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5228,6 +5266,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Unary_ZeroInterleave(DspVector source, double scale)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5270,6 +5310,8 @@ namespace Agilent.SA.SynedorDsp
                 int deci,
                 DspVector state)
         {
+            ArrayCheck3(source, state);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5323,6 +5365,8 @@ namespace Agilent.SA.SynedorDsp
                 DspVector coef,
                 DspVector state)
         {
+            ArrayCheck4(source, coef, state);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5381,6 +5425,8 @@ namespace Agilent.SA.SynedorDsp
                 HwFilterType type,
                 DspVector state)
         {
+            ArrayCheck3(source, state);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5432,6 +5478,8 @@ namespace Agilent.SA.SynedorDsp
                 double ratio,
                 DspVector state)
         {
+            ArrayCheck4(source, coef, state);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5492,6 +5540,8 @@ namespace Agilent.SA.SynedorDsp
                 double ratio,
                 DspVector state)
         {
+            ArrayCheck3(source, state);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5544,6 +5594,8 @@ namespace Agilent.SA.SynedorDsp
                 bool anti,
                 DspVector state)
         {
+            ArrayCheck4(source, coef, state);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5605,6 +5657,8 @@ namespace Agilent.SA.SynedorDsp
                 int deci,
                 DspVector state)
         {
+            ArrayCheck4(source, coef, state);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
