@@ -1189,6 +1189,14 @@ namespace Agilent.SA.SynedorDsp
                     newData = Marshal.AllocHGlobal(byteCount * sizeof(float));
                 }
 
+                // Keep the old contents that fit in the new block
+                int keep = Math.Min(old_pts * ((old_cplx == 1) ? 2 : 1), byteCount);
+
+                if (dsp.data != IntPtr.Zero && newData != IntPtr.Zero && keep > 0)
+                {
+                    unsafe { Buffer.MemoryCopy((void*)dsp.data, (void*)newData, keep * sizeof(float), keep * sizeof(float)); }
+                }
+
                 // Free allocated data
                 if (dsp.data != IntPtr.Zero && v._dataPtr != dsp.data)
                 {
@@ -1196,7 +1204,7 @@ namespace Agilent.SA.SynedorDsp
                     Marshal.FreeHGlobal(dsp.data);
                 }
 
-                // Only the new block is handed back. Nothing from the old buffer is copied here.
+                // The new block, holding the old contents, is handed back.
                 dsp.data = newData;
             }
             else
@@ -1323,6 +1331,13 @@ namespace Agilent.SA.SynedorDsp
                     newData = Marshal.AllocHGlobal(byteCount * sizeof(double));
                 }
 
+                int keep = Math.Min(old_pts * ((old_cplx == 1) ? 2 : 1), byteCount);
+
+                if (dsp.data != IntPtr.Zero && newData != IntPtr.Zero && keep > 0)
+                {
+                    unsafe { Buffer.MemoryCopy((void*)dsp.data, (void*)newData, keep * sizeof(double), keep * sizeof(double)); }
+                }
+
                 // Free allocated data
                 if (dsp.data != IntPtr.Zero && v._dataPtr != dsp.data)
                 {
@@ -1343,12 +1358,19 @@ namespace Agilent.SA.SynedorDsp
                     byteCount *= 2;
                 }
 
-                // If these structures have data in common with a vector
-                // then re-calling ReAllocHGlobal will result in AutoApplication
-                // being terminated.
-                dsp.data = Marshal.ReAllocHGlobal(
-                    dsp.data,
-                    new IntPtr(byteCount * sizeof(double)));
+                if (dsp.data != IntPtr.Zero)
+                {
+                    // If these structures have data in common with a vector
+                    // then re-calling ReAllocHGlobal will result in AutoApplication
+                    // being terminated.
+                    dsp.data = Marshal.ReAllocHGlobal(
+                        dsp.data,
+                        new IntPtr(byteCount * sizeof(double)));
+                }
+                else
+                {
+                    dsp.data = Marshal.AllocHGlobal(byteCount * sizeof(double));
+                }
             }
         }
 
@@ -2048,8 +2070,12 @@ namespace Agilent.SA.SynedorDsp
         {
             IntPtr dataPtr = IntPtr.Zero;
 
-            // Pin the managed data so the DSP library can work on it directly
-            _handle = GCHandle.Alloc(_data, GCHandleType.Pinned);
+            // Pin the managed data so the DSP library can work on it directly; a vector given twice
+            // to one call (as destination and source) is pinned once
+            if (!_handle.IsAllocated || _handle.Target != _data)
+            {
+                _handle = GCHandle.Alloc(_data, GCHandleType.Pinned);
+            }
             // The pinned address is taken once per call. _offset is added in float units, so an
             // offset of 10 moves the pointer 40 bytes.
             float* basePtr = (float*)_handle.AddrOfPinnedObject().ToPointer();
@@ -2075,6 +2101,12 @@ namespace Agilent.SA.SynedorDsp
         {
             // The vector is unregistered first, so no later callback can match it.
             RemoveDspVector((int)dsp.extra);
+
+            // A vector given twice to one call was already taken back from its first structure
+            if (!_handle.IsAllocated)
+            {
+                return;
+            }
 
             // Shape and delta are always taken from the library's result, even when the buffer was
             // kept.
@@ -2111,9 +2143,9 @@ namespace Agilent.SA.SynedorDsp
                         _length = newData.Length;
                     }
 
-                    // dsp.alloc elements are copied, which is the full buffer size and not just
-                    // the points in use.
-                    Marshal.Copy(dsp.data, newData, 0, dsp.alloc);
+                    // dsp.alloc elements are copied to where the vector starts, which is the full
+                    // buffer size and not just the points in use.
+                    Marshal.Copy(dsp.data, newData, _offset, dsp.alloc);
                     _data = newData;
                     // The native block came from AllocHGlobal in a callback, so FreeHGlobal is the
                     // matching release.
@@ -2132,8 +2164,12 @@ namespace Agilent.SA.SynedorDsp
         {
             IntPtr dataPtr = IntPtr.Zero;
 
-            // Pin the managed data so the DSP library can work on it directly
-            _handle = GCHandle.Alloc(_data, GCHandleType.Pinned);
+            // Pin the managed data so the DSP library can work on it directly; a vector given twice
+            // to one call (as destination and source) is pinned once
+            if (!_handle.IsAllocated || _handle.Target != _data)
+            {
+                _handle = GCHandle.Alloc(_data, GCHandleType.Pinned);
+            }
             // This is the double twin of the float overload; _offset is added in 8-byte units.
             double* basePtr = (double*)_handle.AddrOfPinnedObject().ToPointer();
             dataPtr = new IntPtr(basePtr + _offset);
@@ -2151,6 +2187,11 @@ namespace Agilent.SA.SynedorDsp
         internal void DspToVector(ref dsp_struct dsp)
         {
             RemoveDspVector((int)dsp.extra);
+
+            if (!_handle.IsAllocated)
+            {
+                return;
+            }
 
             _isComplex = dsp.complex != 0;
             _points = dsp.points;
@@ -2183,14 +2224,14 @@ namespace Agilent.SA.SynedorDsp
                         _length = newData.Length;
                     }
 
-                    Marshal.Copy(dsp.data, newData, 0, dsp.alloc);
+                    Marshal.Copy(dsp.data, newData, _offset, dsp.alloc);
                     _data = newData;
                     Marshal.FreeHGlobal(dsp.data);
                     dsp.alloc = 0;
                 }
             }
 
-            // Unpinning is unconditional and matches the GCHandle.Alloc in DspFromVector.
+            // Unpinning matches the GCHandle.Alloc in DspFromVector.
             _handle.Free();
         }
 
@@ -2623,9 +2664,11 @@ namespace Agilent.SA.SynedorDsp
 
         private void Binary_Impl(Binary_DblDelegate dlbDelegate, Binary_FltDelegate fltDelegate, DspVector source1, DspVector source2)
         {
+            ArrayCheck3(source1, source2);
+
             int apistatus = 0;
-            // The precision is chosen from this vector's _type. Both sources must hold the same
-            // element type, because DspFromVector reads _data as that type.
+            // The precision is chosen from this vector's _type. ArrayCheck3 has brought both
+            // sources to the same element type, because DspFromVector reads _data as that type.
             if (_type == typeof(double))
             {
                 dsp_struct ldsp;
@@ -2732,6 +2775,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Binary_AverageAdd(DspVector source1, DspVector source2, double scale)
         {
+            ArrayCheck3(source1, source2);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -2793,6 +2838,8 @@ namespace Agilent.SA.SynedorDsp
             CubicSplineType ltype,
             CubicSplineType rtype)
         {
+            ArrayCheck3(source1, source2);
+
             int apistatus = 0;
             if (this._type == typeof(double))
             {
@@ -3073,6 +3120,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Create_ResampleCosine(DspVector source)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -3086,6 +3135,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspc_rsmp_cos(ref ldsp, ref lsource);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
             else if (_type == typeof(float))
             {
@@ -3099,6 +3149,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfc_rsmp_cos(ref ldsp, ref lsource);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
 
             if (apistatus < 0)
@@ -3109,6 +3160,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Create_ResamplePowerCosine(DspVector source)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -3122,6 +3175,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspc_rsmp_pcos(ref ldsp, ref lsource);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
             else if (_type == typeof(float))
             {
@@ -3135,6 +3189,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfc_rsmp_pcos(ref ldsp, ref lsource);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
 
             if (apistatus < 0)
@@ -4200,6 +4255,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Inplace_WindowCosine(DspVector source)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4463,6 +4520,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Misc_Append(DspVector source)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4502,6 +4561,8 @@ namespace Agilent.SA.SynedorDsp
 
         public int Misc_Compare(DspVector source, double delta)
         {
+            ArrayCheck2(source);
+
             int result = 0;
             int apistatus = 0;
             if (_type == typeof(double))
@@ -4544,6 +4605,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Misc_Copy(DspVector source)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4582,6 +4645,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Misc_InsertSubVector(DspVector source, int start, int pts, int out_offset)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4623,6 +4688,8 @@ namespace Agilent.SA.SynedorDsp
                 DspVector source3, DspVector source4,
                 InterpType flags)
         {
+            ArrayCheck5(source1, source2, source3, source4);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4758,6 +4825,8 @@ namespace Agilent.SA.SynedorDsp
 
         private void Stat_Impl(DspVector source, Stat_DblDelegate dlbDelegate, Stat_FltDelegate fltDelegate)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4773,6 +4842,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dlbDelegate(ref lsource, ref ldsp);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
             else if (_type == typeof(float))
             {
@@ -4786,6 +4856,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = fltDelegate(ref lsource, ref ldsp);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
 
             if (apistatus < 0)
@@ -4806,6 +4877,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Stat_Histogram(DspVector source, double start, double delta, int points)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4819,6 +4892,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dsps_hist(ref lsource, ref ldsp, start, delta, points);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
             else if (_type == typeof(float))
             {
@@ -4832,6 +4906,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfs_hist(ref lsource, ref ldsp, FltVal(start), FltVal(delta), points);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
 
             if (apistatus < 0)
@@ -4882,6 +4957,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Stat_PolyComplexSolve(DspVector source, double guess_re, double guess_im)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4895,6 +4972,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dsps_pcsolve(ref lsource, ref ldsp, guess_re, guess_im);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
             else if (_type == typeof(float))
             {
@@ -4908,6 +4986,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfs_pcsolve(ref lsource, ref ldsp, FltVal(guess_re), FltVal(guess_im));
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
 
             if (apistatus < 0)
@@ -4918,6 +4997,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Stat_Peak(DspVector source, PeakType flags, int loc)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4931,6 +5012,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dsps_peak(ref lsource, ref ldsp, (int)flags, loc);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
             else if (_type == typeof(float))
             {
@@ -4944,6 +5026,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfs_peak(ref lsource, ref ldsp, (int)flags, loc);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
 
             if (apistatus < 0)
@@ -4954,6 +5037,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Stat_PolyEvaluate(DspVector source, double x)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -4967,6 +5052,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dsps_peval(ref lsource, ref ldsp, x);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
             else if (_type == typeof(float))
             {
@@ -4980,6 +5066,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfs_peval(ref lsource, ref ldsp, FltVal(x));
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
 
             if (apistatus < 0)
@@ -5005,6 +5092,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Stat_PolySolve(DspVector source, double guess)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5018,6 +5107,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dsps_psolve(ref lsource, ref ldsp, guess);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
             else if (_type == typeof(float))
             {
@@ -5031,6 +5121,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfs_psolve(ref lsource, ref ldsp, FltVal(guess));
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
             }
 
             if (apistatus < 0)
@@ -5071,6 +5162,8 @@ namespace Agilent.SA.SynedorDsp
 
         private void Unary_Impl(DspVector source, Unary_DblDelegate dlbDelegate, Unary_FltDelegate fltDelegate)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
 
             if (_type == typeof(double))
@@ -5132,6 +5225,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Unary_SubVector(DspVector source, int start, int pts)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5171,6 +5266,8 @@ namespace Agilent.SA.SynedorDsp
 
         public void Unary_ZeroInterleave(DspVector source, double scale)
         {
+            ArrayCheck2(source);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5213,6 +5310,8 @@ namespace Agilent.SA.SynedorDsp
                 int deci,
                 DspVector state)
         {
+            ArrayCheck3(source, state);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5231,8 +5330,9 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspd_deci(ref lsource, ref ldsp, deci, ref lstate);
 
                 DspToVector(ref ldsp);
-                // State is converted back right after the output, so history the library grew or
-                // replaced is kept.
+                source.DspToVector(ref lsource);
+                // State is converted back as well, so history the library grew or replaced is
+                // kept.
                 state.DspToVector(ref lstate);
             }
             else if (_type == typeof(float))
@@ -5250,6 +5350,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfd_deci(ref lsource, ref ldsp, deci, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
                 state.DspToVector(ref lstate);
             }
 
@@ -5264,6 +5365,8 @@ namespace Agilent.SA.SynedorDsp
                 DspVector coef,
                 DspVector state)
         {
+            ArrayCheck4(source, coef, state);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5284,6 +5387,8 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspd_fir(ref lsource, ref ldsp, ref lcoef, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
+                coef.DspToVector(ref lcoef);
                 state.DspToVector(ref lstate);
             }
             else if (_type == typeof(float))
@@ -5304,6 +5409,8 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfd_fir(ref lsource, ref ldsp, ref lcoef, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
+                coef.DspToVector(ref lcoef);
                 state.DspToVector(ref lstate);
             }
 
@@ -5318,6 +5425,8 @@ namespace Agilent.SA.SynedorDsp
                 HwFilterType type,
                 DspVector state)
         {
+            ArrayCheck3(source, state);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5334,6 +5443,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspd_hwfilt(ref lsource, ref ldsp, (int)type, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
                 state.DspToVector(ref lstate);
             }
             else if (_type == typeof(float))
@@ -5351,6 +5461,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfd_hwfilt(ref lsource, ref ldsp, (int)type, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
                 state.DspToVector(ref lstate);
             }
 
@@ -5367,6 +5478,8 @@ namespace Agilent.SA.SynedorDsp
                 double ratio,
                 DspVector state)
         {
+            ArrayCheck4(source, coef, state);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5387,6 +5500,8 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspd_rsmp(ref lsource, ref ldsp, (int)flags, ref lcoef, ratio, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
+                coef.DspToVector(ref lcoef);
                 state.DspToVector(ref lstate);
             }
             else if (_type == typeof(float))
@@ -5407,6 +5522,8 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfd_rsmp(ref lsource, ref ldsp, (int)flags, ref lcoef, FltVal(ratio), ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
+                coef.DspToVector(ref lcoef);
                 state.DspToVector(ref lstate);
             }
 
@@ -5423,6 +5540,8 @@ namespace Agilent.SA.SynedorDsp
                 double ratio,
                 DspVector state)
         {
+            ArrayCheck3(source, state);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5439,6 +5558,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspd_rsmp2(ref lsource, ref ldsp, (int)flags, (int)type, ratio, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
                 state.DspToVector(ref lstate);
             }
             else if (_type == typeof(float))
@@ -5457,6 +5577,7 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfd_rsmp2(ref lsource, ref ldsp, (int)flags, (int)type, FltVal(ratio), ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
                 state.DspToVector(ref lstate);
             }
 
@@ -5473,6 +5594,8 @@ namespace Agilent.SA.SynedorDsp
                 bool anti,
                 DspVector state)
         {
+            ArrayCheck4(source, coef, state);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5493,6 +5616,8 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspd_sfir(ref lsource, ref ldsp, ref lcoef, IntVal(odd), IntVal(anti), ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
+                coef.DspToVector(ref lcoef);
                 state.DspToVector(ref lstate);
             }
             else if (_type == typeof(float))
@@ -5513,6 +5638,8 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfd_sfir(ref lsource, ref ldsp, ref lcoef, IntVal(odd), IntVal(anti), ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
+                coef.DspToVector(ref lcoef);
                 state.DspToVector(ref lstate);
             }
 
@@ -5530,6 +5657,8 @@ namespace Agilent.SA.SynedorDsp
                 int deci,
                 DspVector state)
         {
+            ArrayCheck4(source, coef, state);
+
             int apistatus = 0;
             if (_type == typeof(double))
             {
@@ -5550,6 +5679,8 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspd_sfir_deci(ref lsource, ref ldsp, ref lcoef, IntVal(odd), IntVal(anti), deci, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
+                coef.DspToVector(ref lcoef);
                 state.DspToVector(ref lstate);
             }
             else if (_type == typeof(float))
@@ -5570,6 +5701,8 @@ namespace Agilent.SA.SynedorDsp
                 apistatus = dspfd_sfir_deci(ref lsource, ref ldsp, ref lcoef, IntVal(odd), IntVal(anti), deci, ref lstate);
 
                 DspToVector(ref ldsp);
+                source.DspToVector(ref lsource);
+                coef.DspToVector(ref lcoef);
                 state.DspToVector(ref lstate);
             }
 
