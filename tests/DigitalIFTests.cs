@@ -209,6 +209,7 @@ namespace Tests
                 rx.Channel.InputDataSource = InputDataSources.SimulatedIqData;
                 rx.Apply();
                 int[] iq = Enumerable.Range(0, 16).Select(i => i % 2 == 0 ? 1000 + i : -2000 - i).ToArray();
+                rx.SimulatedIQStream.Write(new byte[8], 0, 8); // a pair still buffered at the seek to 0 precedes its trigger
                 Feed(rx.SimulatedIQStream, iq);
                 rx.ClearEvents(ReceiverEvents.MeasDone);
                 rx.Start();

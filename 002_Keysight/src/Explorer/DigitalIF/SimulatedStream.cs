@@ -42,8 +42,8 @@ namespace Keysight.Explorer.DigitalIF {
         public override void Flush() {
             // Write any buffered bytes to the device
             if (m_WriteBufferCount > 0) {
-                // Must run before any seek that should trigger, since the pending trigger is
-                // applied to the next RawWrite, not to data already buffered.
+                // Runs before a seek to 0 sets its trigger (see Position), since the pending
+                // trigger is applied to the next RawWrite, not to data already buffered.
                 RawWrite(m_WriteBuffer, 0, m_WriteBufferCount);
                 m_WriteBufferCount = 0; // Buffer is now empty
             }
@@ -73,8 +73,10 @@ namespace Keysight.Explorer.DigitalIF {
                 m_Position = (int)value;
 
                 // A pending trigger marks the first sample of the next device write; only position
-                // 0 sets it, so seeking elsewhere never clears one already pending.
+                // 0 sets it, so seeking elsewhere never clears one already pending. Data buffered
+                // before the seek is written first, without it.
                 if (value == 0) {
+                    Flush();
                     // Set position to 0 triggers hardware
                     m_TriggerPending = true;
                 }
