@@ -179,6 +179,18 @@ namespace Tests
                 Assert.Equal(44, fpga.PeriodicTrigFineModulus.Value);
                 Assert.Equal(9999999, fpga.PeriodicTrigCoarseModulus.Value);
 
+                // A clone's traces are its own: changing them leaves the applied channel as it was.
+                var clone = (ReceiverChannel)rx.Channel.Clone();
+                clone.TraceDetectors[0] = DetectorTypes.Sample;
+                Assert.Equal(DetectorTypes.PositivePeak, rx.Channel.TraceDetectors[0]);
+                Assert.True(rx.Validated);
+
+                // Settings of their own, applied to this receiver, are what its registers get.
+                var setup = new ReceiverSettings();
+                setup.Channel.BlockSize = 16;
+                rx.Apply(setup, false);
+                Assert.Equal(16, port.ReadRegister(RxAddr.BlockSize));
+
                 var refused = new Action<ReceiverChannel>[] {
                     c => c.SampleRate = 50e6,
                     c => { c.InputAdcSampleRate = 0.4e6; c.SampleRate = 0.2e6; },

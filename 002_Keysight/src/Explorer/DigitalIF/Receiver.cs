@@ -440,6 +440,11 @@ namespace Keysight.Explorer.DigitalIF
          if (!setup.Validated && !setup.Validate(out reason, this))
             throw new System.ApplicationException(reason);
 
+         // The registers are programmed from this receiver's channel, so other settings are
+         // copied into it first.
+         if (setup != this)
+            ReceiverChannel.Copy(setup.Channel, m_Channel);
+
          IPort port = this.ActivePort;
 
          // lock all other calls into the port 

@@ -541,10 +541,18 @@ namespace Keysight.Explorer.DigitalIF
         //************************************************************************
         public object Clone()
         {
-            // This is a shallow copy: the clone shares both TracePropertyArray objects with the
-            // original, and their callbacks still mark the original's m_NeedApply.
+            // The clone gets TracePropertyArray objects of its own, whose callbacks mark the
+            // clone's m_NeedApply; the element writes leave it as the original's.
             ReceiverChannel clone =
               (ReceiverChannel)this.MemberwiseClone();
+            clone.m_TraceDetectors = new TracePropertyArray<DetectorTypes>(() => { clone.m_NeedApply |= Receiver.ApplyMasks.NotValidated | Receiver.ApplyMasks.ApplyRTSA; });
+            clone.m_TraceStates = new TracePropertyArray<TraceStateTypes>(() => { clone.m_NeedApply |= Receiver.ApplyMasks.NotValidated | Receiver.ApplyMasks.ApplyRTSA; });
+            for (int t = 0; t < MaxNumTraces; t++)
+            {
+                clone.m_TraceDetectors[t] = m_TraceDetectors[t];
+                clone.m_TraceStates[t] = m_TraceStates[t];
+            }
+            clone.m_NeedApply = m_NeedApply;
             return clone;
         }
 
