@@ -84,7 +84,7 @@ namespace Tests
             Assert.True(window.ComputeFreqResponse_dB(3.0) < window.ComputeFreqResponse_dB(2.0));
             Assert.Equal(-0.188, window.ComputeScallopingLoss_dB(), 2);
             // Half the window's area lies within +-0.674 sigma, a pulse of about 91.5 samples.
-            Assert.InRange(window.ComputeRtsaMinDetectablePulseWidth_samples(1, -6.0206), 89.0, 94.0);
+            Assert.Equal(91.5, window.ComputeRtsaMinDetectablePulseWidth_samples(1, -6.0206), 1);
             Assert.Equal(20 * Math.Log10(window.Gain), FftWindows.CalcFftWindowGain_dB(4.0, 1024), 9);
         }
 

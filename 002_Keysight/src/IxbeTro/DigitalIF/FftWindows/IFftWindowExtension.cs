@@ -105,7 +105,7 @@ namespace Keysight.IxbeTro.DigitalIF.FftWindows
 
             var result = 1.0;
             var multipliers = new sbyte[] {-1, 1};
-            for (var k = 0; k < taps.Length; k++)
+            for (var k = 1; k < taps.Length; k++)
             {
                 var sum2 = 0L;
                 foreach (var multiplier in multipliers)
@@ -132,8 +132,8 @@ namespace Keysight.IxbeTro.DigitalIF.FftWindows
                 }
             }
 
-            // If the threshold is never reached, the loop ends with the width covering the whole
-            // window plus 1.
+            // If the threshold is never reached, the loop ends with a width of twice the window
+            // length less 1.
             return result;
         }
     }
