@@ -91,6 +91,18 @@ namespace Tests
                 int[] block = new int[4];
                 port.Read(RxAddr.ColorMapRamAddr, 3, block, 1);
                 Assert.Equal(new[] { 0, 7, -8, 0x01020304 }, block);
+                // Reads from two threads at once each get their own words.
+                Task other = Task.Factory.StartNew(() =>
+                {
+                    for (int i = 0; i < 2000; i++)
+                        Assert.Equal(0x12345678, port.ReadRegister(RxAddr.TrigHoldOff));
+                }, TaskCreationOptions.LongRunning);
+                for (int i = 0; i < 2000; i++)
+                {
+                    port.Read(RxAddr.ColorMapRamAddr, 3, block, 1);
+                    Assert.Equal(new[] { 0, 7, -8, 0x01020304 }, block);
+                }
+                other.Wait();
 
                 var received = new TaskCompletionSource<PortEventArgs>();
                 PortEventDelegate handler = (sender, args) => received.TrySetResult(args);
@@ -112,6 +124,21 @@ namespace Tests
                 port.Disconnect();
                 Assert.True(monitor.Join(Timeout));
                 Assert.True(SpinWait.SpinUntil(() => server.ClientSockets == 0, Timeout));
+            });
+        }
+
+        [Fact]
+        public Task NetworkPort_CallsFailingOnADroppedConnection_LeaveItsLockFree()
+        {
+            return RunConnected(false, (server, port) =>
+            {
+                // A call failing on the dropped connection leaves the port's lock free for other threads.
+                Func<bool> lockFree = () => Task.Run(() => { if (!port.Mutex.WaitOne(0)) return false; port.Mutex.ReleaseMutex(); return true; }).Result;
+                server.Dispose();
+                Assert.ThrowsAny<Exception>(() => port.WaitForEvent(MeasDone, Timeout, null));
+                Assert.True(lockFree());
+                Assert.ThrowsAny<Exception>(new Action(() => { while (true) port.ClearEvents(MeasDone); }));
+                Assert.True(lockFree());
             });
         }
 

@@ -169,7 +169,7 @@ namespace Keysight.Explorer.DigitalIF {
             m_Mutex.WaitOne();
 
 
-			int rcvd;
+			int rcvd, result;
 			try {
                 AddToBuffer((int)target|1);
 				AddToBuffer(1);
@@ -186,15 +186,14 @@ namespace Keysight.Explorer.DigitalIF {
 					n += rcvd;
 				} while (n < 4);
 
-
+                // Decoded before the lock is released, since the read buffer is shared.
+                result = BitConverter.ToInt32(m_ReadBuffer, 0);
+                if (m_SwapBytes) {
+                    result = IPAddress.HostToNetworkOrder(result);
+                }
 
             } finally {
                 m_Mutex.ReleaseMutex();
-            }
-
-            int result = BitConverter.ToInt32(m_ReadBuffer, 0);
-            if (m_SwapBytes) {
-                result = IPAddress.HostToNetworkOrder(result);
             }
 
             return result;
@@ -234,16 +233,17 @@ namespace Keysight.Explorer.DigitalIF {
                     n += rcvd;
                 } while (n < length*4);
 
+                // Copied out before the lock is released, since the read buffer is shared.
+                if (m_SwapBytes) {
+                    for (int i = 0; i < length; i++) {
+                        data[i + offset] = IPAddress.HostToNetworkOrder(BitConverter.ToInt32(m_ReadBuffer, i * 4));
+                    }
+                } else {
+                    Buffer.BlockCopy(m_ReadBuffer, 0, data, offset * 4, length*4);
+                }
+
             } finally {
                 m_Mutex.ReleaseMutex();
-            }
-
-            if (m_SwapBytes) {
-                for (int i = 0; i < length; i++) {
-                    data[i + offset] = IPAddress.HostToNetworkOrder(BitConverter.ToInt32(m_ReadBuffer, i * 4));
-                }
-            } else {
-                Buffer.BlockCopy(m_ReadBuffer, 0, data, offset * 4, length*4);
             }
         }
 
@@ -594,8 +594,11 @@ namespace Keysight.Explorer.DigitalIF {
         public void ClearEvents(int eventMask)
         {
             m_Mutex.WaitOne();
-            WriteRegister(0x14, eventMask);
-            m_Mutex.ReleaseMutex();
+            try {
+                WriteRegister(0x14, eventMask);
+            } finally {
+                m_Mutex.ReleaseMutex();
+            }
         }
 
 		/// <summary>
@@ -613,12 +616,16 @@ namespace Keysight.Explorer.DigitalIF {
 			int result;
 			while (true) {
                 m_Mutex.WaitOne();
-                result = ReadRegister(0x10) & eventMask;
-                if (result != 0) {
-					break;
-				}
-				// to avoid deadlock, release the iod lock between register polls
-                m_Mutex.ReleaseMutex();
+                try {
+                    result = ReadRegister(0x10) & eventMask;
+                    if (result != 0) {
+                        WriteRegister(0x14, result);
+                        break;
+                    }
+                } finally {
+                    // to avoid deadlock, release the iod lock between register polls
+                    m_Mutex.ReleaseMutex();
+                }
 
 
 				// Perform periodic check of whether user has signaled an 
@@ -629,9 +636,6 @@ namespace Keysight.Explorer.DigitalIF {
                 CheckTimeout(clock, msTimeout);
                 Thread.Sleep(10);
             }
-
-            WriteRegister(0x14, result);
-            m_Mutex.ReleaseMutex();
 
 			return result;
         }
