@@ -201,6 +201,7 @@ namespace Keysight.Explorer.DigitalIF {
             // Setup capture memory size
             bSuccess = ResizeCaptureMemory(captureMemorySize_bytes);
             if (!bSuccess) {
+                m_Driver.Close();
                 throw new Exception("PortLocal failed attempting ResizeCaptureMemory");
             }
 
