@@ -84,7 +84,7 @@ namespace Tests
             Assert.True(window.ComputeFreqResponse_dB(3.0) < window.ComputeFreqResponse_dB(2.0));
             Assert.Equal(-0.188, window.ComputeScallopingLoss_dB(), 2);
             // Half the window's area lies within +-0.674 sigma, a pulse of about 91.5 samples.
-            Assert.InRange(window.ComputeRtsaMinDetectablePulseWidth_samples(1, -6.0206), 89.0, 94.0);
+            Assert.Equal(91.5, window.ComputeRtsaMinDetectablePulseWidth_samples(1, -6.0206), 1);
             Assert.Equal(20 * Math.Log10(window.Gain), FftWindows.CalcFftWindowGain_dB(4.0, 1024), 9);
         }
 
@@ -179,6 +179,18 @@ namespace Tests
                 Assert.Equal(44, fpga.PeriodicTrigFineModulus.Value);
                 Assert.Equal(9999999, fpga.PeriodicTrigCoarseModulus.Value);
 
+                // A clone's traces are its own: changing them leaves the applied channel as it was.
+                var clone = (ReceiverChannel)rx.Channel.Clone();
+                clone.TraceDetectors[0] = DetectorTypes.Sample;
+                Assert.Equal(DetectorTypes.PositivePeak, rx.Channel.TraceDetectors[0]);
+                Assert.True(rx.Validated);
+
+                // Settings of their own, applied to this receiver, are what its registers get.
+                var setup = new ReceiverSettings();
+                setup.Channel.BlockSize = 16;
+                rx.Apply(setup, false);
+                Assert.Equal(16, port.ReadRegister(RxAddr.BlockSize));
+
                 var refused = new Action<ReceiverChannel>[] {
                     c => c.SampleRate = 50e6,
                     c => { c.InputAdcSampleRate = 0.4e6; c.SampleRate = 0.2e6; },
@@ -209,6 +221,7 @@ namespace Tests
                 rx.Channel.InputDataSource = InputDataSources.SimulatedIqData;
                 rx.Apply();
                 int[] iq = Enumerable.Range(0, 16).Select(i => i % 2 == 0 ? 1000 + i : -2000 - i).ToArray();
+                rx.SimulatedIQStream.Write(new byte[8], 0, 8); // a pair still buffered at the seek to 0 precedes its trigger
                 Feed(rx.SimulatedIQStream, iq);
                 rx.ClearEvents(ReceiverEvents.MeasDone);
                 rx.Start();
