@@ -209,6 +209,11 @@ namespace Tests
             m_Mcu.SendLine(McuServer.Frame(SBM_MESSAGE.BRIGHTNESS, new byte[3]));
             Assert.Equal(1, got.Wait<SBMProtocolErrors>(e => e.m_Error == "DECODE_MSG_SIZE").m_Counts);
             Assert.Equal(1, d.RxParseExceptions);
+            // a noise line longer than any frame leaves the receiver running
+            got.Clear();
+            m_Mcu.SendLine("<" + new string('0', 600));
+            m_Mcu.Send(SBM_MESSAGE.BRIGHTNESS);
+            got.Wait<SBMBrightness>();
         }
 
         [Fact]

@@ -1383,8 +1383,8 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                 ResponseError(SBM_MSGERROR.DECODE_SOM_NOT_FIRST, RxSOMNotFirst, hexString);
             }
             int length = hexString.Length;
-            // This size check only reports; decoding goes on after it. inData is 256 bytes, so the
-            // hex after '<' must not exceed 512 characters or the write into inData throws.
+            // This size check only reports; decoding goes on after it. inData is 256 bytes, so
+            // decoding stops when it is full; no frame is that long, so the checks reject it.
             if (length < 8 || length > inData.Length / 2)
             {
                 ResponseError(SBM_MSGERROR.DECODE_MSG_SIZE, 0, hexString);
@@ -1394,7 +1394,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
             int highNibble, lowNibble;
             // Stops one character short of the end, so a trailing odd character (for example a
             // leftover carriage return) is ignored rather than read as a nibble.
-            while (pos < length - 1)
+            while (pos < length - 1 && byteCount < inData.Length)
             {
                 if (!HexToNibble(hexString[pos++], out highNibble) || !HexToNibble(hexString[pos++], out lowNibble))
                 {
