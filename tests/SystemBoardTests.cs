@@ -326,6 +326,13 @@ namespace Tests
             MemoryStream back = new MemoryStream();
             Assert.True(storage.ReadStorage(new BinaryWriter(back), 70, 100, null));
             Assert.Equal(data, back.ToArray());
+
+            // a failed read of the sector's old bytes writes nothing
+            lock (m_Mcu.Sync)
+                m_Mcu.FailReads = true;
+            Assert.False(storage.WriteStorage(new BinaryReader(new MemoryStream(data)), 70, 10, null));
+            lock (m_Mcu.Sync)
+                Assert.Equal(expected, section.Data);
         }
 
         [Fact]

@@ -195,7 +195,10 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 				Int16 partialOffset = (Int16)(offset % this.m_SectorSize);
 				
 				// for simplicity, read the entire sector so we have the same amount of data to write back
-				ReadSection(sectorBuffer, partialStart, this.m_SectorSize);
+				if (!ReadSection(sectorBuffer, partialStart, this.m_SectorSize))
+				{
+					return false;
+				}
 
 				// Example with sector 64, offset 70 and length 10: partialStart is 64,
 				// partialOffset is 6, and toWrite is min(58, 10) = 10.

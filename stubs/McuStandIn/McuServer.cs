@@ -99,6 +99,8 @@ namespace McuStandIn
         public int HardwareIdRF = 0x1a;
         public int HardwareIdSB = 0x2b;
         public readonly Dictionary<StorageTypes, McuSection> Sections = new Dictionary<StorageTypes, McuSection>();
+        // set by a test: storage reads answer with no bytes, as a read that fails
+        public bool FailReads;
 
         private readonly TcpListener m_Listener;
         private readonly List<TcpClient> m_Clients = new List<TcpClient>();
@@ -476,7 +478,7 @@ namespace McuStandIn
             if (!Sections.TryGetValue(store, out s))
                 return;
             int from = Math.Clamp(offset, 0, s.Data.Length);
-            count = Math.Clamp(count, 0, Math.Min(16, s.Data.Length - from));
+            count = FailReads ? 0 : Math.Clamp(count, 0, Math.Min(16, s.Data.Length - from));
             byte[] d = new byte[20];
             d[0] = (byte)store;
             d[1] = (byte)count;
