@@ -331,6 +331,7 @@ namespace Tests
             lock (m_Mcu.Sync)
                 m_Mcu.FailReads = true;
             Assert.False(storage.WriteStorage(new BinaryReader(new MemoryStream(data)), 70, 10, null));
+            Assert.False(storage.WriteStorage(new BinaryReader(new MemoryStream(data)), 128, 10, null));
             lock (m_Mcu.Sync)
                 Assert.Equal(expected, section.Data);
         }

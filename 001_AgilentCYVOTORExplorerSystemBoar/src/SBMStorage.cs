@@ -234,7 +234,10 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 
 					// Only the last, short chunk needs the old sector contents. Its tail past
 					// numBytes is written back as read.
-					ReadSection(sectorBuffer, offset, this.m_SectorSize);
+					if (!ReadSection(sectorBuffer, offset, this.m_SectorSize))
+					{
+						return false;
+					}
 				}
 
 				binStream.Read(sectorBuffer, 0, numBytes);
