@@ -334,6 +334,14 @@ namespace Tests
             Assert.False(storage.WriteStorage(new BinaryReader(new MemoryStream(data)), 128, 10, null));
             lock (m_Mcu.Sync)
                 Assert.Equal(expected, section.Data);
+
+            // with no geometry (its answer missed the wait) a read or write fails and returns
+            SBMStorage none;
+            lock (m_Mcu.Sync)
+                none = new SBMStorage(d, StorageTypes.EEPROM2);
+            Task<bool> read = Task.Run(() => none.ReadStorage(new BinaryWriter(new MemoryStream()), 0, 16, null));
+            Assert.True(read.Wait(10000) && !read.Result);
+            Assert.False(none.WriteStorage(new BinaryReader(new MemoryStream(data)), 0, 16, null));
         }
 
         [Fact]

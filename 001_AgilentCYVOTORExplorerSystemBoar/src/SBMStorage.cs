@@ -64,8 +64,8 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 			this.m_Timeouts = 0;
 
 			// Geometry is loaded only when already connected. Otherwise m_Valid stays false and
-			// the sector fields stay zero, so the read and write loops would divide or size
-			// buffers by zero.
+			// the sector fields stay zero, so ReadStorage and WriteStorage return false until
+			// LoadStorageInfo succeeds.
 			if (this.m_SBMdriver.IsConnected())
 			{
 				// load the storage info
@@ -84,6 +84,12 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 		/// </summary>
 		public bool ReadStorage(BinaryWriter binStream, Int16 offset, Int16 length, StorageProgressDelegate reporter)
 		{
+			// no sector size means the storage info never loaded
+			if (this.m_SectorSize == 0)
+			{
+				return false;
+			}
+
 			byte[] sectorBuffer = new byte[m_SectorSize];
 			
 			StorageProgressReport progress = new StorageProgressReport(length);
@@ -182,6 +188,12 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 		/// </summary>
 		public bool WriteStorage(BinaryReader binStream, Int16 offset, Int16 length, StorageProgressDelegate reporter)
 		{
+			// no sector size means the storage info never loaded
+			if (this.m_SectorSize == 0)
+			{
+				return false;
+			}
+
 			byte[] sectorBuffer = new byte[m_SectorSize];
 
 			StorageProgressReport progress = new StorageProgressReport(length);
