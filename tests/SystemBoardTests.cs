@@ -382,6 +382,11 @@ namespace Tests
                     Assert.Equal(before[image.Length..], program[image.Length..]);
                     Assert.Equal(0u, m_Mcu.Status & (uint)SBM_STATUS.OPERATING_IN_BOOT_MODE);
                 }
+
+                // an image whose check after flashing gets no answer is no success
+                SBMInstall install = new SBMInstall(d);
+                Assert.True(install.ReadMainInfo(file));
+                Assert.False(install.Install(r => { if (r.Done == r.Total) m_Mcu.Stop(); }));
             }
             finally
             {

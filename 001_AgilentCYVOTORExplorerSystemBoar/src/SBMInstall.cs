@@ -248,6 +248,10 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 						return false;
 					}
 				}
+				else
+				{
+					return false;
+				}
 				// back to program mode
 				m_SBMDriver.SendAction(SBM_ACTIONS.OPERATE_IN_PROGRAM_MODE, true);
 
