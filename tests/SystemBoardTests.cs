@@ -387,6 +387,8 @@ namespace Tests
                 SBMInstall install = new SBMInstall(d);
                 Assert.True(install.ReadMainInfo(file));
                 Assert.False(install.Install(r => { if (r.Done == r.Total) m_Mcu.Stop(); }));
+                // with no answer the main section has no geometry, and the file is not taken
+                Assert.False(SBMInstall.UpdateMain(d, file, out boot, out main));
             }
             finally
             {

@@ -54,7 +54,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 			}
 			else	// no valid main image
 			{
-				// Leaving the main storage null makes ReadMainInfo throw on its size check, so a
+				// Leaving the main storage null makes ReadMainInfo find any file invalid, so a
 				// board with no valid main image cannot be flashed through this path.
 				m_Storage = null;
 			}
@@ -173,7 +173,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 			strm = File.Open(mainFile, FileMode.Open, FileAccess.Read);
 
 			// file size?
-			if (strm.Length > m_Storage.m_SectionSize)
+			if (m_Storage == null || strm.Length > m_Storage.m_SectionSize)
 			{
 				strm.Close();
 				m_FileValid = false;
