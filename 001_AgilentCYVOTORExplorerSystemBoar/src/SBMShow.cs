@@ -747,8 +747,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
         /// </summary>
         public void ShowLast(SBM_MESSAGE m)
         {
-            // Kinds with no case here print nothing. That includes HWID even though
-            // WaitForResponse can wait for it.
+            // Kinds with no case here print nothing.
             switch (m)
             {
                 case SBM_MESSAGE.STATUS:
@@ -780,6 +779,9 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                     break;
                 case SBM_MESSAGE.VVS:
                     ShowVVS(m_LastVVS);
+                    break;
+                case SBM_MESSAGE.HWID:
+                    ShowHardwareID(m_LastHWID);
                     break;
 
                 // actions 
