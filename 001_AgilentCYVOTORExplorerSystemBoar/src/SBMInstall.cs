@@ -173,7 +173,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 			strm = File.Open(mainFile, FileMode.Open, FileAccess.Read);
 
 			// file size?
-			if (m_Storage == null || strm.Length > m_Storage.m_SectionSize)
+			if (m_Storage == null || strm.Length > m_Storage.m_SectionSize || strm.Length < 6)
 			{
 				strm.Close();
 				m_FileValid = false;
