@@ -229,6 +229,12 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 				// sector boundary.
 				offset = (Int16)(partialStart + this.m_SectorSize);
 				length -= toWrite;
+
+				if (reporter != null)
+				{
+					progress.Done += toWrite;
+					reporter.Invoke(progress);
+				}
 			}
 
 			// now write the rest of the data in full sectors
@@ -539,11 +545,10 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 								&& (this.m_InfoCRCResponse.m_CRC == crc))
 							{
 								// success
+								this.m_Retries += qnt;
 								qnt = 0;
 								this.m_SBMdriver.SBMStorageWriteResponse -= new SBMdriver.SBMResponseDelegate(this.OnStorageSectorWrite);
 								this.m_SBMdriver.SBMStorageInfoResponse -= new SBMdriver.SBMResponseDelegate(this.OnStorageSectorCrc);
-
-								this.m_Retries += qnt;
 
 								return true;
 							}
