@@ -339,8 +339,10 @@ namespace Tests
             SBMStorage none;
             lock (m_Mcu.Sync)
                 none = new SBMStorage(d, StorageTypes.EEPROM2);
-            Task<bool> read = Task.Run(() => none.ReadStorage(new BinaryWriter(new MemoryStream()), 0, 16, null));
-            Assert.True(read.Wait(10000) && !read.Result);
+            bool read = true;
+            Thread reader = new Thread(() => read = none.ReadStorage(new BinaryWriter(new MemoryStream()), 0, 16, null)) { IsBackground = true };
+            reader.Start();
+            Assert.True(reader.Join(10000) && !read);
             Assert.False(none.WriteStorage(new BinaryReader(new MemoryStream(data)), 0, 16, null));
         }
 
