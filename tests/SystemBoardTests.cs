@@ -209,6 +209,11 @@ namespace Tests
             m_Mcu.SendLine(McuServer.Frame(SBM_MESSAGE.BRIGHTNESS, new byte[3]));
             Assert.Equal(1, got.Wait<SBMProtocolErrors>(e => e.m_Error == "DECODE_MSG_SIZE").m_Counts);
             Assert.Equal(1, d.RxParseExceptions);
+            // a noise line longer than any frame leaves the receiver running
+            got.Clear();
+            m_Mcu.SendLine("<" + new string('0', 600));
+            m_Mcu.Send(SBM_MESSAGE.BRIGHTNESS);
+            got.Wait<SBMBrightness>();
         }
 
         [Fact]
@@ -321,6 +326,24 @@ namespace Tests
             MemoryStream back = new MemoryStream();
             Assert.True(storage.ReadStorage(new BinaryWriter(back), 70, 100, null));
             Assert.Equal(data, back.ToArray());
+
+            // a failed read of the sector's old bytes writes nothing
+            lock (m_Mcu.Sync)
+                m_Mcu.FailReads = true;
+            Assert.False(storage.WriteStorage(new BinaryReader(new MemoryStream(data)), 70, 10, null));
+            Assert.False(storage.WriteStorage(new BinaryReader(new MemoryStream(data)), 128, 10, null));
+            lock (m_Mcu.Sync)
+                Assert.Equal(expected, section.Data);
+
+            // with no geometry (its answer missed the wait) a read or write fails and returns
+            SBMStorage none;
+            lock (m_Mcu.Sync)
+                none = new SBMStorage(d, StorageTypes.EEPROM2);
+            bool read = true;
+            Thread reader = new Thread(() => read = none.ReadStorage(new BinaryWriter(new MemoryStream()), 0, 16, null)) { IsBackground = true };
+            reader.Start();
+            Assert.True(reader.Join(10000) && !read);
+            Assert.False(none.WriteStorage(new BinaryReader(new MemoryStream(data)), 0, 16, null));
         }
 
         [Fact]
@@ -361,6 +384,13 @@ namespace Tests
                     Assert.Equal(before[image.Length..], program[image.Length..]);
                     Assert.Equal(0u, m_Mcu.Status & (uint)SBM_STATUS.OPERATING_IN_BOOT_MODE);
                 }
+
+                // an image whose check after flashing gets no answer is no success
+                SBMInstall install = new SBMInstall(d);
+                Assert.True(install.ReadMainInfo(file));
+                Assert.False(install.Install(r => { if (r.Done == r.Total) m_Mcu.Stop(); }));
+                // with no answer the main section has no geometry, and the file is not taken
+                Assert.False(SBMInstall.UpdateMain(d, file, out boot, out main));
             }
             finally
             {

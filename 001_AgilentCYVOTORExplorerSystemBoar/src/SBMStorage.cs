@@ -64,8 +64,8 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 			this.m_Timeouts = 0;
 
 			// Geometry is loaded only when already connected. Otherwise m_Valid stays false and
-			// the sector fields stay zero, so the read and write loops would divide or size
-			// buffers by zero.
+			// the sector fields stay zero, so ReadStorage and WriteStorage return false until
+			// LoadStorageInfo succeeds.
 			if (this.m_SBMdriver.IsConnected())
 			{
 				// load the storage info
@@ -84,6 +84,12 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 		/// </summary>
 		public bool ReadStorage(BinaryWriter binStream, Int16 offset, Int16 length, StorageProgressDelegate reporter)
 		{
+			// no sector size means the storage info never loaded
+			if (this.m_SectorSize == 0)
+			{
+				return false;
+			}
+
 			byte[] sectorBuffer = new byte[m_SectorSize];
 			
 			StorageProgressReport progress = new StorageProgressReport(length);
@@ -182,6 +188,12 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 		/// </summary>
 		public bool WriteStorage(BinaryReader binStream, Int16 offset, Int16 length, StorageProgressDelegate reporter)
 		{
+			// no sector size means the storage info never loaded
+			if (this.m_SectorSize == 0)
+			{
+				return false;
+			}
+
 			byte[] sectorBuffer = new byte[m_SectorSize];
 
 			StorageProgressReport progress = new StorageProgressReport(length);
@@ -195,7 +207,10 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 				Int16 partialOffset = (Int16)(offset % this.m_SectorSize);
 				
 				// for simplicity, read the entire sector so we have the same amount of data to write back
-				ReadSection(sectorBuffer, partialStart, this.m_SectorSize);
+				if (!ReadSection(sectorBuffer, partialStart, this.m_SectorSize))
+				{
+					return false;
+				}
 
 				// Example with sector 64, offset 70 and length 10: partialStart is 64,
 				// partialOffset is 6, and toWrite is min(58, 10) = 10.
@@ -214,6 +229,12 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 				// sector boundary.
 				offset = (Int16)(partialStart + this.m_SectorSize);
 				length -= toWrite;
+
+				if (reporter != null)
+				{
+					progress.Done += toWrite;
+					reporter.Invoke(progress);
+				}
 			}
 
 			// now write the rest of the data in full sectors
@@ -231,7 +252,10 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 
 					// Only the last, short chunk needs the old sector contents. Its tail past
 					// numBytes is written back as read.
-					ReadSection(sectorBuffer, offset, this.m_SectorSize);
+					if (!ReadSection(sectorBuffer, offset, this.m_SectorSize))
+					{
+						return false;
+					}
 				}
 
 				binStream.Read(sectorBuffer, 0, numBytes);
@@ -521,11 +545,10 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 								&& (this.m_InfoCRCResponse.m_CRC == crc))
 							{
 								// success
+								this.m_Retries += qnt;
 								qnt = 0;
 								this.m_SBMdriver.SBMStorageWriteResponse -= new SBMdriver.SBMResponseDelegate(this.OnStorageSectorWrite);
 								this.m_SBMdriver.SBMStorageInfoResponse -= new SBMdriver.SBMResponseDelegate(this.OnStorageSectorCrc);
-
-								this.m_Retries += qnt;
 
 								return true;
 							}
