@@ -1189,10 +1189,10 @@ namespace Agilent.SA.SynedorDsp
                     newData = Marshal.AllocHGlobal(byteCount * sizeof(float));
                 }
 
-                // Keep the old contents that fit in the new block
+                // Keep the old contents that fit in the new block, which exists when keep > 0
                 int keep = Math.Min(old_pts * ((old_cplx == 1) ? 2 : 1), byteCount);
 
-                if (dsp.data != IntPtr.Zero && newData != IntPtr.Zero && keep > 0)
+                if (dsp.data != IntPtr.Zero && keep > 0)
                 {
                     unsafe { Buffer.MemoryCopy((void*)dsp.data, (void*)newData, keep * sizeof(float), keep * sizeof(float)); }
                 }
@@ -1333,7 +1333,7 @@ namespace Agilent.SA.SynedorDsp
 
                 int keep = Math.Min(old_pts * ((old_cplx == 1) ? 2 : 1), byteCount);
 
-                if (dsp.data != IntPtr.Zero && newData != IntPtr.Zero && keep > 0)
+                if (dsp.data != IntPtr.Zero && keep > 0)
                 {
                     unsafe { Buffer.MemoryCopy((void*)dsp.data, (void*)newData, keep * sizeof(double), keep * sizeof(double)); }
                 }
