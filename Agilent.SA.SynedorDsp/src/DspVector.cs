@@ -2662,7 +2662,7 @@ namespace Agilent.SA.SynedorDsp
         // Binary Operations
         #region Binary Operations
 
-        private void Binary_Impl(Binary_DblDelegate dlbDelegate, Binary_FltDelegate fltDelegate, DspVector source1, DspVector source2)
+        private void Binary_Impl(Binary_DblDelegate dblDelegate, Binary_FltDelegate fltDelegate, DspVector source1, DspVector source2)
         {
             ArrayCheck3(source1, source2);
 
@@ -2684,7 +2684,7 @@ namespace Agilent.SA.SynedorDsp
                 source2.DspFromVector(ref lsource2dsp);
 
                 // The library takes its arguments as sources first and destination last.
-                apistatus = dlbDelegate(ref lsource1dsp, ref lsource2dsp, ref ldsp);
+                apistatus = dblDelegate(ref lsource1dsp, ref lsource2dsp, ref ldsp);
 
                 // Each operand is converted back, because the library may resize or replace any of
                 // them.
@@ -3414,7 +3414,7 @@ namespace Agilent.SA.SynedorDsp
         // Inplace Operations
         #region Inplace Operations
 
-        private void Inplace_Impl(Inplace_DblDelegate dlbDelegate, Inplace_FltDelegate fltDelegate)
+        private void Inplace_Impl(Inplace_DblDelegate dblDelegate, Inplace_FltDelegate fltDelegate)
         {
             int apistatus = 0;
             if (_type == typeof(double))
@@ -3425,7 +3425,7 @@ namespace Agilent.SA.SynedorDsp
 
                 // The in-place operations read and write this vector only. Growth or a
                 // complex/real change comes back through DspToVector.
-                apistatus = dlbDelegate(ref ldsp);
+                apistatus = dblDelegate(ref ldsp);
 
                 DspToVector(ref ldsp);
             }
@@ -4823,7 +4823,7 @@ namespace Agilent.SA.SynedorDsp
         // Statistical Operations
         #region Statistical Operations
 
-        private void Stat_Impl(DspVector source, Stat_DblDelegate dlbDelegate, Stat_FltDelegate fltDelegate)
+        private void Stat_Impl(DspVector source, Stat_DblDelegate dblDelegate, Stat_FltDelegate fltDelegate)
         {
             ArrayCheck2(source);
 
@@ -4839,7 +4839,7 @@ namespace Agilent.SA.SynedorDsp
 
                 // The library takes the source first and the result second. The result is written
                 // into this vector.
-                apistatus = dlbDelegate(ref lsource, ref ldsp);
+                apistatus = dblDelegate(ref lsource, ref ldsp);
 
                 DspToVector(ref ldsp);
                 source.DspToVector(ref lsource);
@@ -5160,7 +5160,7 @@ namespace Agilent.SA.SynedorDsp
         // Unary Operations
         #region Unary Operations
 
-        private void Unary_Impl(DspVector source, Unary_DblDelegate dlbDelegate, Unary_FltDelegate fltDelegate)
+        private void Unary_Impl(DspVector source, Unary_DblDelegate dblDelegate, Unary_FltDelegate fltDelegate)
         {
             ArrayCheck2(source);
 
@@ -5176,7 +5176,7 @@ namespace Agilent.SA.SynedorDsp
                 source.DspFromVector(ref lsource);
 
                 // Both vectors are converted back after the call, with this vector first.
-                apistatus = dlbDelegate(ref lsource, ref ldsp);
+                apistatus = dblDelegate(ref lsource, ref ldsp);
 
                 DspToVector(ref ldsp);
                 source.DspToVector(ref lsource);
