@@ -1107,7 +1107,7 @@ namespace Agilent.SA.SynedorDsp
         private static void DspFAlloc(ref dspf_struct dsp)
         {
             // This is called from within the DSP code
-            int byteCount;
+            int elementCount;
 
             // Is of this vector?
             if (dsp.extra != IntPtr.Zero)
@@ -1125,16 +1125,16 @@ namespace Agilent.SA.SynedorDsp
 
                 // Sizes are counted in elements: complex data stores interleaved re/im pairs. For
                 // example, 100 complex points are 200 floats, which is 800 bytes.
-                byteCount = dsp.points;
+                elementCount = dsp.points;
 
                 if (dsp.complex == 1)
                 {
-                    byteCount *= 2;
+                    elementCount *= 2;
                 }
 
                 // AllocHGlobal throws OutOfMemoryException on failure. That exception is raised
                 // inside a native callback.
-                dsp.data = Marshal.AllocHGlobal(byteCount * sizeof(float));
+                dsp.data = Marshal.AllocHGlobal(elementCount * sizeof(float));
             }
             else
             {
@@ -1146,21 +1146,21 @@ namespace Agilent.SA.SynedorDsp
                     Marshal.FreeHGlobal(dsp.data);
                 }
 
-                byteCount = dsp.points;
+                elementCount = dsp.points;
 
                 if (dsp.complex == 1)
                 {
-                    byteCount *= 2;
+                    elementCount *= 2;
                 }
 
-                dsp.data = Marshal.AllocHGlobal(byteCount * sizeof(float));
+                dsp.data = Marshal.AllocHGlobal(elementCount * sizeof(float));
             }
         }
 
         private static void DspFRealloc(ref dspf_struct dsp, int old_pts, int old_cplx)
         {
             // This is called from within the DSP code
-            int byteCount;
+            int elementCount;
 
             // Is one of this vector?
             if (dsp.extra != IntPtr.Zero)
@@ -1170,11 +1170,11 @@ namespace Agilent.SA.SynedorDsp
                 DspVector v = OperandFromInx((int)dsp.extra);
 
                 // Determine new size needed
-                byteCount = dsp.points;
+                elementCount = dsp.points;
 
                 if (dsp.complex == 1)
                 {
-                    byteCount *= 2;
+                    elementCount *= 2;
                 }
 
                 // Try to allocate something but may still fail
@@ -1182,15 +1182,15 @@ namespace Agilent.SA.SynedorDsp
 
                 // A zero-point result leaves data as IntPtr.Zero rather than allocating an empty
                 // block.
-                if (byteCount > 0)
+                if (elementCount > 0)
                 {
                     // The new block is allocated before the old one is freed, so the old pointer
                     // is still valid if allocation throws.
-                    newData = Marshal.AllocHGlobal(byteCount * sizeof(float));
+                    newData = Marshal.AllocHGlobal(elementCount * sizeof(float));
                 }
 
                 // Keep the old contents that fit in the new block, which exists when keep > 0
-                int keep = Math.Min(old_pts * ((old_cplx == 1) ? 2 : 1), byteCount);
+                int keep = Math.Min(old_pts * ((old_cplx == 1) ? 2 : 1), elementCount);
 
                 if (dsp.data != IntPtr.Zero && keep > 0)
                 {
@@ -1210,11 +1210,11 @@ namespace Agilent.SA.SynedorDsp
             else
             {
                 // Determine new size needed
-                byteCount = dsp.points;
+                elementCount = dsp.points;
 
                 if (dsp.complex == 1)
                 {
-                    byteCount *= 2;
+                    elementCount *= 2;
                 }
 
                 // Foreign buffers are grown in place with ReAllocHGlobal. This branch never sees
@@ -1226,13 +1226,13 @@ namespace Agilent.SA.SynedorDsp
                     // being terminated.
                     dsp.data = Marshal.ReAllocHGlobal(
                         dsp.data,
-                        new IntPtr(byteCount * sizeof(float)));
+                        new IntPtr(elementCount * sizeof(float)));
                 }
                 else
                 {
                     // With no previous buffer, a plain allocation is used instead of a
                     // reallocation.
-                    dsp.data = Marshal.AllocHGlobal(byteCount * sizeof(float));
+                    dsp.data = Marshal.AllocHGlobal(elementCount * sizeof(float));
                 }
             }
         }
@@ -1262,7 +1262,7 @@ namespace Agilent.SA.SynedorDsp
         private static void DspAlloc(ref dsp_struct dsp)
         {
             // This is called from within the DSP code
-            int byteCount;
+            int elementCount;
 
             // Is of this vector?
             if (dsp.extra != IntPtr.Zero)
@@ -1278,14 +1278,14 @@ namespace Agilent.SA.SynedorDsp
                     Marshal.FreeHGlobal(dsp.data);
                 }
 
-                byteCount = dsp.points;
+                elementCount = dsp.points;
 
                 if (dsp.complex == 1)
                 {
-                    byteCount *= 2;
+                    elementCount *= 2;
                 }
 
-                dsp.data = Marshal.AllocHGlobal(byteCount * sizeof(double));
+                dsp.data = Marshal.AllocHGlobal(elementCount * sizeof(double));
             }
             else
             {
@@ -1295,21 +1295,21 @@ namespace Agilent.SA.SynedorDsp
                     Marshal.FreeHGlobal(dsp.data);
                 }
 
-                byteCount = dsp.points;
+                elementCount = dsp.points;
 
                 if (dsp.complex == 1)
                 {
-                    byteCount *= 2;
+                    elementCount *= 2;
                 }
 
-                dsp.data = Marshal.AllocHGlobal(byteCount * sizeof(double));
+                dsp.data = Marshal.AllocHGlobal(elementCount * sizeof(double));
             }
         }
 
         private static void DspRealloc(ref dsp_struct dsp, int old_pts, int old_cplx)
         {
             // This is called from within the DSP code
-            int byteCount;
+            int elementCount;
 
             // Is one of this vector?
             if (dsp.extra != IntPtr.Zero)
@@ -1317,21 +1317,21 @@ namespace Agilent.SA.SynedorDsp
                 DspVector v = OperandFromInx((int)dsp.extra);
 
                 // Determine new size needed
-                byteCount = dsp.points;
+                elementCount = dsp.points;
                 if (dsp.complex == 1)
                 {
-                    byteCount *= 2;
+                    elementCount *= 2;
                 }
 
                 // Try to allocate something but may still fail
                 IntPtr newData = IntPtr.Zero;
                 // Same rule as DspFRealloc: zero points leaves data as IntPtr.Zero.
-                if (byteCount > 0)
+                if (elementCount > 0)
                 {
-                    newData = Marshal.AllocHGlobal(byteCount * sizeof(double));
+                    newData = Marshal.AllocHGlobal(elementCount * sizeof(double));
                 }
 
-                int keep = Math.Min(old_pts * ((old_cplx == 1) ? 2 : 1), byteCount);
+                int keep = Math.Min(old_pts * ((old_cplx == 1) ? 2 : 1), elementCount);
 
                 if (dsp.data != IntPtr.Zero && keep > 0)
                 {
@@ -1352,10 +1352,10 @@ namespace Agilent.SA.SynedorDsp
             else
             {
                 // Determine new size needed
-                byteCount = dsp.points;
+                elementCount = dsp.points;
                 if (dsp.complex == 1)
                 {
-                    byteCount *= 2;
+                    elementCount *= 2;
                 }
 
                 if (dsp.data != IntPtr.Zero)
@@ -1365,11 +1365,11 @@ namespace Agilent.SA.SynedorDsp
                     // being terminated.
                     dsp.data = Marshal.ReAllocHGlobal(
                         dsp.data,
-                        new IntPtr(byteCount * sizeof(double)));
+                        new IntPtr(elementCount * sizeof(double)));
                 }
                 else
                 {
-                    dsp.data = Marshal.AllocHGlobal(byteCount * sizeof(double));
+                    dsp.data = Marshal.AllocHGlobal(elementCount * sizeof(double));
                 }
             }
         }
