@@ -648,10 +648,10 @@ namespace Agilent.SA.SynedorDsp
         private static extern int dspfi_scale(ref dspf_struct dsp, float scale);
 
         [DllImport("dsp.dll")]
-        private static extern int dspi_shift(ref dsp_struct dsp, int shit);
+        private static extern int dspi_shift(ref dsp_struct dsp, int shift);
 
         [DllImport("dsp.dll")]
-        private static extern int dspfi_shift(ref dspf_struct dsp, int shit);
+        private static extern int dspfi_shift(ref dspf_struct dsp, int shift);
 
         [DllImport("dsp.dll")]
         private static extern int dspi_shuffle(ref dsp_struct dsp);
