@@ -102,7 +102,7 @@ namespace Tests
         }
     }
 
-    // Streaming filters, the resampling engine, averaging and correlation (issue 11).
+    // Streaming filters, the resampling engine, averaging and correlation.
     public class DspFilterTests
     {
         static double[] Vals(DspVector v)
