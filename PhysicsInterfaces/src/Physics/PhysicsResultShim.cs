@@ -75,20 +75,17 @@ namespace Agilent.Physics
 		{
 			// The returned delegate's target is the shim, a MarshalByRefObject. Across remoting it
 			// travels as a proxy, so the call comes back here and is forwarded to target.
-			PhysicsResultShim1 tmp = new PhysicsResultShim1(target);
-			return new EventHandler(tmp.EventHandlerShim);
+			return new EventHandler(new PhysicsResultShim1(target).EventHandlerShim);
 		}
 
 		public static BaseCompleteEventHandler Create(BaseCompleteEventHandler target)
 		{
-			PhysicsResultShim1 tmp = new PhysicsResultShim1(target);
-			return new BaseCompleteEventHandler(tmp.EventHandlerShim);
+			return new BaseCompleteEventHandler(new PhysicsResultShim1(target).EventHandlerShim);
 		}
 
 		public static WaitForTriggerEventHandler Create(WaitForTriggerEventHandler target)
 		{
-			PhysicsResultShim1 tmp = new PhysicsResultShim1(target);
-			return new WaitForTriggerEventHandler(tmp.WaitForTriggerEventShim);
+			return new WaitForTriggerEventHandler(new PhysicsResultShim1(target).WaitForTriggerEventShim);
 		}
 
 		public void EventHandlerShim(Object sender, Object args)

@@ -27,8 +27,7 @@ namespace Agilent.Physics
 
         public static WaitingToArmTriggerEventHandler Create(WaitingToArmTriggerEventHandler target)
         {
-            PhysicsResultShim2 psr = new PhysicsResultShim2(target);
-            return new WaitingToArmTriggerEventHandler(psr.WaitingToArmTriggerEventShim);
+            return new WaitingToArmTriggerEventHandler(new PhysicsResultShim2(target).WaitingToArmTriggerEventShim);
         }
 
         /// <summary>
@@ -50,8 +49,7 @@ namespace Agilent.Physics
 
         public static AbortCompleteEventHandler Create(AbortCompleteEventHandler target)
         {
-            PhysicsResultShim2 psr = new PhysicsResultShim2(target);
-            return new AbortCompleteEventHandler(psr.AbortCompleteEventShim);
+            return new AbortCompleteEventHandler(new PhysicsResultShim2(target).AbortCompleteEventShim);
         }
     };
 

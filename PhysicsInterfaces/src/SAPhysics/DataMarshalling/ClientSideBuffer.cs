@@ -85,10 +85,8 @@ namespace Agilent.SAPhysics.DataMarshalling
         {
             // The client buffer object is shared with the clone, not copied, so writes through
             // either reach the same storage.
-            ClientSideBuffer returnObject = new ClientSideBuffer(m_ClientBuffer, m_DataLength, m_DataOffset,
+            return new ClientSideBuffer(m_ClientBuffer, m_DataLength, m_DataOffset,
                 m_ClientBufferOffset, m_Channel, m_Detector, m_CaptureID);
-
-            return returnObject;
         }
 
         /// <summary>

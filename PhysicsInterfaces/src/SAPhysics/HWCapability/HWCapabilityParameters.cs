@@ -65,16 +65,12 @@ namespace Agilent.SAPhysics.HWCapability
 					if (! (obj is HWCapabilityParameters) )
 						return(false);
 
-					bool flag = true;
-
-					return flag;
+					return true;
 				}
 
 				public override int GetHashCode()
 				{
-					int flag = 0;
-
-					return flag;
+					return 0;
 				}
 
 			#endregion
@@ -95,8 +91,7 @@ namespace Agilent.SAPhysics.HWCapability
 			{
 				// MemberwiseClone is shallow, so reference fields, including m_HWCapabilityParams,
 				// are shared with the source.
-				HWCapabilityParameters hwCapParams = MemberwiseClone() as HWCapabilityParameters;
-				return hwCapParams;
+				return MemberwiseClone() as HWCapabilityParameters;
 			}
 
 		#endregion
