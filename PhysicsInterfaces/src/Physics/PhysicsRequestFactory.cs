@@ -98,17 +98,17 @@ namespace Agilent.Physics
 			str.Append(requestType);
 			str.Append("Request");
 			String className = str.ToString();
-			Assembly assemblyType;
+			Assembly assembly;
 			if (requestType == "IQPairs")
 			{
-				assemblyType = m_Assembly;
+				assembly = m_Assembly;
 			}
 			else
 			{
-				assemblyType = Assembly.GetExecutingAssembly();
+				assembly = Assembly.GetExecutingAssembly();
 			}
 
-			Type expressionType = ConstructRequestType(assemblyType, className);
+			Type expressionType = ConstructRequestType(assembly, className);
 			ConstructorInfo[] constructorInfo = expressionType.GetConstructors();
 			System.Diagnostics.Trace.Assert(constructorInfo.Length == 1, "There is only one constructors allowed in the Expression " + expressionType);
 			ConstructorInfo expressionConstructor = constructorInfo[0];
@@ -127,7 +127,7 @@ namespace Agilent.Physics
 		/// The search compares full type names with ToString and takes the first class that
 		/// matches. If none matches, it throws Exception with the name as its message.
 		/// </summary>
-		protected Type ConstructRequestType(Assembly expressionAssembly, String requestType)
+		protected Type ConstructRequestType(Assembly expressionAssembly, String className)
 		{
 			Type[] types = expressionAssembly.GetTypes();
 			bool found = false;
@@ -135,7 +135,7 @@ namespace Agilent.Physics
 
 			foreach(Type testType in types)
 			{
-				if(testType.IsClass && testType.ToString().Equals(requestType))
+				if(testType.IsClass && testType.ToString().Equals(className))
 				{
 					found = true;
 					expressionType = testType;
@@ -143,7 +143,7 @@ namespace Agilent.Physics
 				}
 			}
 			if(!found)
-				throw new Exception(requestType);
+				throw new Exception(className);
 			return expressionType;
 		}
 	}
