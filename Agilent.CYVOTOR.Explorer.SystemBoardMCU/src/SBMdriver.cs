@@ -326,7 +326,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
             TraceOut = false;
             RxState = 0;
             ClearAllMsgCounters();
-            m_SendMessage = new object();
+            m_SendLock = new object();
             
             if (stream != null)
             {
@@ -527,7 +527,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
         {
             if (m_StreamWriter != null)
             {
-                lock (m_SendMessage)
+                lock (m_SendLock)
                 {
                     try
                     {
@@ -1571,7 +1571,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
         private static byte[] McuMsgInDataSize = { 0, 4, 4, 12, 8, 10, 2, 4, 26, 58, 12, 20, 6, 8, 8, 0, 0 };
         private static byte[] McuMsgOutDataSize = { 0, 0, 6, 0, 0, 2, 2, 4, 2, 2, 6, 4, 20, 6, 0, 0, 0 };
         private object m_Port;
-        private object m_SendMessage;
+        private object m_SendLock;
         private int m_MainVersion;
         private int m_BootVersion;
         private long m_PowerButtonDownTicks;
