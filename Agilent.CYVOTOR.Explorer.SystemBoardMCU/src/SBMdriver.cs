@@ -414,15 +414,15 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                     }
                     if (retString != null)
                     {
-                        int atByte = Decode(retString, inData);
+                        int byteCount = Decode(retString, inData);
                         // Valid ASCII hex after '<', succesfully decoded, and valid checksum
-                        if (atByte == 0)
+                        if (byteCount == 0)
                             continue;
 
                         SBM_MSGERROR ret;
                         try
                         {
-                            ret = Parse(inData, atByte);
+                            ret = Parse(inData, byteCount);
                         }
                         catch (Exception)
                         {
@@ -482,20 +482,20 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
         private string Encode(byte[] outData, int count)
         {
             string numberSet = "0123456789ABCDEF";
-            StringBuilder prefix = new StringBuilder("###>");
+            StringBuilder frame = new StringBuilder("###>");
 
             byte tobeInverted = 0;
             for (int i = 0; i < count; i++)
             {
-                prefix.Append(numberSet[((outData[i] >> 4) & 0x0F)]);
-                prefix.Append(numberSet[(outData[i] & 0x0F)]);
+                frame.Append(numberSet[((outData[i] >> 4) & 0x0F)]);
+                frame.Append(numberSet[(outData[i] & 0x0F)]);
                 tobeInverted = (byte)(outData[i] ^ (tobeInverted));
             }
 
             tobeInverted = (byte)(~tobeInverted);
-            prefix.Append(numberSet[((tobeInverted >> 4) & 0x0F)]);
-            prefix.Append(numberSet[((tobeInverted) & 0x0F)]);
-            return prefix.ToString();
+            frame.Append(numberSet[((tobeInverted >> 4) & 0x0F)]);
+            frame.Append(numberSet[((tobeInverted) & 0x0F)]);
+            return frame.ToString();
         }
 
         /// <summary>
@@ -825,7 +825,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                         // Notify that someone may have pressed the Power Switch
                         if (((differences & (int)SBM_STATUS.PWRBUTTON) != 0) && (SBMPowerButtonResponse != null))
                         {
-                            long pwerTicks = 0;
+                            long downTicks = 0;
                             int downms = 0;
                             // A press only records the time and reports 0 ms; the release reports
                             // the held time, raised to at least 1 ms so 0 still means pressed.
@@ -835,8 +835,8 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                             }
                             else // power button has been released
                             {
-                                pwerTicks = (System.DateTime.Now).Ticks - m_PowerButtonDownTicks;
-                                downms = (int)(pwerTicks / (long)TimeSpan.TicksPerMillisecond);
+                                downTicks = (System.DateTime.Now).Ticks - m_PowerButtonDownTicks;
+                                downms = (int)(downTicks / (long)TimeSpan.TicksPerMillisecond);
                                 if (downms == 0)
                                 {
                                     downms++;
