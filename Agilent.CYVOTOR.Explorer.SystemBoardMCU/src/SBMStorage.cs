@@ -451,7 +451,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 			for (qnt = 0; qnt < 10; qnt++)
 			{
 				// The offset is reset each attempt, so a retry rewrites the sector from its start.
-				Int16 thisOffset = (Int16)offset;
+				Int16 thisOffset = offset;
 				this.m_WriteResponse = null;
 
 				// special case for first data block. We send an "empty message that doesn't really writes anything (it

@@ -600,7 +600,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
         {
             // The arguments go in as store, len, offset; the reply is decoded as length then
             // offset.
-            return SendMessage(FormatShort3Command(SBM_MESSAGE.STORAGEINFO, (byte)store, (short)len, (short)offset));
+            return SendMessage(FormatShort3Command(SBM_MESSAGE.STORAGEINFO, (byte)store, len, offset));
         }
 
         public bool SendReadStorageData(StorageTypes store, int offset, int count)
@@ -836,7 +836,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                             else // power button has been released
                             {
                                 downTicks = (System.DateTime.Now).Ticks - m_PowerButtonDownTicks;
-                                downms = (int)(downTicks / (long)TimeSpan.TicksPerMillisecond);
+                                downms = (int)(downTicks / TimeSpan.TicksPerMillisecond);
                                 if (downms == 0)
                                 {
                                     downms++;
@@ -873,7 +873,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                     }
                     else
                     {
-                        m_CurrentPowerConfig.m_PowerButtonOnBattery = (int)~0;
+                        m_CurrentPowerConfig.m_PowerButtonOnBattery = ~0;
                     }
 
                     if (SBMVVSStatusResponse != null)
@@ -1029,8 +1029,8 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                     }
 
                     SBMVVS vvs = new SBMVVS();
-                    vvs.m_Enabled = ((byte)(inData[index++])==1);
-                    vvs.m_Tripped = ((byte)(inData[index++])==1);
+                    vvs.m_Enabled = (inData[index++]==1);
+                    vvs.m_Tripped = (inData[index++]==1);
                     // Millivolts and milliamps are turned into volts and amps. The high byte is
                     // cast to Int16, so values of 0x8000 and up come out negative.
                     vvs.m_Voltage = (inData[index++] + (Int16)(inData[index++] << 8)) / 1000.0;
@@ -1096,7 +1096,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                     batDetails.m_Temperature= (inData[index++] + (Int16)(inData[index++] << 8))/ 256.0;
                     batDetails.m_MaxError = inData[index++] + (Int16)(inData[index++] << 8);
                     batDetails.m_RelativeCharge = inData[index++] + (Int16)(inData[index++] << 8);
-                    batDetails.m_AbsoluteCharge = (int)(inData[index++] + (Int16)(inData[index++] << 8));
+                    batDetails.m_AbsoluteCharge = inData[index++] + (Int16)(inData[index++] << 8);
                     batDetails.m_RemainCapacity = inData[index++] + (Int16)(inData[index++] << 8);
                     batDetails.m_FullCapacity = inData[index++] + (Int16)(inData[index++] << 8);
                     // Run-time-to-empty arrives in minutes and is stored in seconds. Example: 90
@@ -1327,7 +1327,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                 m_CurrentStatus &= ~(int) status;
                 do
                 {
-                    SendAction(action, (int) delay, (int) dur);
+                    SendAction(action, delay, dur);
                     Thread.Sleep(500);
                     if ((m_CurrentStatus & (int) status) != 0)
                     {
@@ -1340,7 +1340,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                 m_CurrentStatus |= (int) status;
                 do
                 {
-                    SendAction(action, (int) delay, (int) dur);
+                    SendAction(action, delay, dur);
                     Thread.Sleep(500);
                     if ((m_CurrentStatus & (int) status) == 0)
                     {
