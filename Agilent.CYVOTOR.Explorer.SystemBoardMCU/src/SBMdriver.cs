@@ -729,7 +729,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
             SBM_MESSAGE inCommand = (SBM_MESSAGE)inData[index++];
             // McuMsgInDataSize has 17 entries, so this bound also keeps the table lookup below in
             // range.
-            if ((int)inCommand > 15)    // Check for message beyond current version
+            if (inCommand > SBM_MESSAGE.MAX)    // Check for message beyond current version
             {
                 return SBM_MSGERROR.DECODE_BAD_MSG_NUM;
             }
