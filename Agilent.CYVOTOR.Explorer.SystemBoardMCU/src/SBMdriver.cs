@@ -326,7 +326,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
             TraceOut = false;
             RxState = 0;
             ClearAllMsgCounters();
-            m_SendMessage = new object();
+            m_SendLock = new object();
             
             if (stream != null)
             {
@@ -414,15 +414,15 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                     }
                     if (retString != null)
                     {
-                        int atByte = Decode(retString, inData);
+                        int byteCount = Decode(retString, inData);
                         // Valid ASCII hex after '<', succesfully decoded, and valid checksum
-                        if (atByte == 0)
+                        if (byteCount == 0)
                             continue;
 
                         SBM_MSGERROR ret;
                         try
                         {
-                            ret = Parse(inData, atByte);
+                            ret = Parse(inData, byteCount);
                         }
                         catch (Exception)
                         {
@@ -482,20 +482,20 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
         private string Encode(byte[] outData, int count)
         {
             string numberSet = "0123456789ABCDEF";
-            StringBuilder prefix = new StringBuilder("###>");
+            StringBuilder frame = new StringBuilder("###>");
 
             byte tobeInverted = 0;
             for (int i = 0; i < count; i++)
             {
-                prefix.Append(numberSet[((outData[i] >> 4) & 0x0F)]);
-                prefix.Append(numberSet[(outData[i] & 0x0F)]);
+                frame.Append(numberSet[((outData[i] >> 4) & 0x0F)]);
+                frame.Append(numberSet[(outData[i] & 0x0F)]);
                 tobeInverted = (byte)(outData[i] ^ (tobeInverted));
             }
 
             tobeInverted = (byte)(~tobeInverted);
-            prefix.Append(numberSet[((tobeInverted >> 4) & 0x0F)]);
-            prefix.Append(numberSet[((tobeInverted) & 0x0F)]);
-            return prefix.ToString();
+            frame.Append(numberSet[((tobeInverted >> 4) & 0x0F)]);
+            frame.Append(numberSet[((tobeInverted) & 0x0F)]);
+            return frame.ToString();
         }
 
         /// <summary>
@@ -527,7 +527,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
         {
             if (m_StreamWriter != null)
             {
-                lock (m_SendMessage)
+                lock (m_SendLock)
                 {
                     try
                     {
@@ -600,7 +600,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
         {
             // The arguments go in as store, len, offset; the reply is decoded as length then
             // offset.
-            return SendMessage(FormatShort3Command(SBM_MESSAGE.STORAGEINFO, (byte)store, (short)len, (short)offset));
+            return SendMessage(FormatShort3Command(SBM_MESSAGE.STORAGEINFO, (byte)store, len, offset));
         }
 
         public bool SendReadStorageData(StorageTypes store, int offset, int count)
@@ -729,7 +729,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
             SBM_MESSAGE inCommand = (SBM_MESSAGE)inData[index++];
             // McuMsgInDataSize has 17 entries, so this bound also keeps the table lookup below in
             // range.
-            if ((int)inCommand > 15)    // Check for message beyond current version
+            if (inCommand > SBM_MESSAGE.MAX)    // Check for message beyond current version
             {
                 return SBM_MSGERROR.DECODE_BAD_MSG_NUM;
             }
@@ -825,7 +825,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                         // Notify that someone may have pressed the Power Switch
                         if (((differences & (int)SBM_STATUS.PWRBUTTON) != 0) && (SBMPowerButtonResponse != null))
                         {
-                            long pwerTicks = 0;
+                            long downTicks = 0;
                             int downms = 0;
                             // A press only records the time and reports 0 ms; the release reports
                             // the held time, raised to at least 1 ms so 0 still means pressed.
@@ -835,8 +835,8 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                             }
                             else // power button has been released
                             {
-                                pwerTicks = (System.DateTime.Now).Ticks - m_PowerButtonDownTicks;
-                                downms = (int)(pwerTicks / (long)TimeSpan.TicksPerMillisecond);
+                                downTicks = (System.DateTime.Now).Ticks - m_PowerButtonDownTicks;
+                                downms = (int)(downTicks / TimeSpan.TicksPerMillisecond);
                                 if (downms == 0)
                                 {
                                     downms++;
@@ -873,7 +873,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                     }
                     else
                     {
-                        m_CurrentPowerConfig.m_PowerButtonOnBattery = (int)~0;
+                        m_CurrentPowerConfig.m_PowerButtonOnBattery = ~0;
                     }
 
                     if (SBMVVSStatusResponse != null)
@@ -1029,8 +1029,8 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                     }
 
                     SBMVVS vvs = new SBMVVS();
-                    vvs.m_Enabled = ((byte)(inData[index++])==1);
-                    vvs.m_Tripped = ((byte)(inData[index++])==1);
+                    vvs.m_Enabled = (inData[index++]==1);
+                    vvs.m_Tripped = (inData[index++]==1);
                     // Millivolts and milliamps are turned into volts and amps. The high byte is
                     // cast to Int16, so values of 0x8000 and up come out negative.
                     vvs.m_Voltage = (inData[index++] + (Int16)(inData[index++] << 8)) / 1000.0;
@@ -1096,7 +1096,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                     batDetails.m_Temperature= (inData[index++] + (Int16)(inData[index++] << 8))/ 256.0;
                     batDetails.m_MaxError = inData[index++] + (Int16)(inData[index++] << 8);
                     batDetails.m_RelativeCharge = inData[index++] + (Int16)(inData[index++] << 8);
-                    batDetails.m_AbsoluteCharge = (int)(inData[index++] + (Int16)(inData[index++] << 8));
+                    batDetails.m_AbsoluteCharge = inData[index++] + (Int16)(inData[index++] << 8);
                     batDetails.m_RemainCapacity = inData[index++] + (Int16)(inData[index++] << 8);
                     batDetails.m_FullCapacity = inData[index++] + (Int16)(inData[index++] << 8);
                     // Run-time-to-empty arrives in minutes and is stored in seconds. Example: 90
@@ -1327,7 +1327,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                 m_CurrentStatus &= ~(int) status;
                 do
                 {
-                    SendAction(action, (int) delay, (int) dur);
+                    SendAction(action, delay, dur);
                     Thread.Sleep(500);
                     if ((m_CurrentStatus & (int) status) != 0)
                     {
@@ -1340,7 +1340,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                 m_CurrentStatus |= (int) status;
                 do
                 {
-                    SendAction(action, (int) delay, (int) dur);
+                    SendAction(action, delay, dur);
                     Thread.Sleep(500);
                     if ((m_CurrentStatus & (int) status) == 0)
                     {
@@ -1571,7 +1571,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
         private static byte[] McuMsgInDataSize = { 0, 4, 4, 12, 8, 10, 2, 4, 26, 58, 12, 20, 6, 8, 8, 0, 0 };
         private static byte[] McuMsgOutDataSize = { 0, 0, 6, 0, 0, 2, 2, 4, 2, 2, 6, 4, 20, 6, 0, 0, 0 };
         private object m_Port;
-        private object m_SendMessage;
+        private object m_SendLock;
         private int m_MainVersion;
         private int m_BootVersion;
         private long m_PowerButtonDownTicks;
