@@ -85,15 +85,6 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 		/// </summary>
 		REVSERVED_31			= (1 << 31),
 
-		// names the status parse reads the bits under
-		BOOT					= OPERATING_IN_BOOT_MODE,
-		CHARGER_CHECK			= EXTERNAL_DC,
-		BATTERY_CHECK			= BATTERY,
-		BATTERY_CHARGED			= BATTERY_FULLY_CHARGED,
-		PWRBUTTON				= POWERBUTTON_DOWN,
-		VVS_ON					= VVS_ENABLED,
-		VVS_TRIPPED				= VVS_OVER_CURRENT,
-		POWER_BTN_DURATION		= AUTO_ON,
 		// no bit in this status word
 		BATTERY_ERROR			= 0,
 		BATTERY_OVERVOLT		= 0,

@@ -757,7 +757,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                     }
                     // InBootMode follows every status frame, including ones equal to the last
                     // value.
-                    InBootMode = ((newstat & (int)SBM_STATUS.BOOT) != 0);
+                    InBootMode = ((newstat & (int)SBM_STATUS.OPERATING_IN_BOOT_MODE) != 0);
                     if (m_CurrentPowerStatus == null)
                     {
                         m_CurrentPowerStatus = new SBMPowerStatusChange();
@@ -769,8 +769,8 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                     {
                         SBMPowerStatusChange newPowerStatus = new SBMPowerStatusChange();
                         newPowerStatus.m_Percent = m_CurrentPowerStatus.m_Percent;
-                        newPowerStatus.m_ExternalDC = ((newstat & (int)SBM_STATUS.CHARGER_CHECK) != 0) ? true : false;
-                        newPowerStatus.m_Battery = ((newstat & (int)SBM_STATUS.BATTERY_CHECK) != 0) ? true : false;
+                        newPowerStatus.m_ExternalDC = ((newstat & (int)SBM_STATUS.EXTERNAL_DC) != 0) ? true : false;
+                        newPowerStatus.m_Battery = ((newstat & (int)SBM_STATUS.BATTERY) != 0) ? true : false;
                         // Sequence is important, this is what the logic says we should do    FS-7797
                         if (newPowerStatus.m_Battery == true)
                         {
@@ -778,7 +778,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                             {
                                newPowerStatus.m_State = BatteryState.Charging;
                             }
-                            else if ((newstat & (int)SBM_STATUS.BATTERY_CHARGED) != 0)
+                            else if ((newstat & (int)SBM_STATUS.BATTERY_FULLY_CHARGED) != 0)
                             {
                                 newPowerStatus.m_State = BatteryState.Charged;
                             }
@@ -823,13 +823,13 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                         }
 
                         // Notify that someone may have pressed the Power Switch
-                        if (((differences & (int)SBM_STATUS.PWRBUTTON) != 0) && (SBMPowerButtonResponse != null))
+                        if (((differences & (int)SBM_STATUS.POWERBUTTON_DOWN) != 0) && (SBMPowerButtonResponse != null))
                         {
                             long downTicks = 0;
                             int downms = 0;
                             // A press only records the time and reports 0 ms; the release reports
                             // the held time, raised to at least 1 ms so 0 still means pressed.
-                            if ((newstat & (int)SBM_STATUS.PWRBUTTON) != 0)
+                            if ((newstat & (int)SBM_STATUS.POWERBUTTON_DOWN) != 0)
                             {
                                 m_PowerButtonDownTicks = (System.DateTime.Now).Ticks;
                             }
@@ -857,7 +857,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                     // Reduces the duration bit to 0 or 1. When no power-config handler is attached
                     // the cache is set to ~0, so a handler attached later gets one event on the
                     // next status.
-                    int powerbutton = 0 != ((int)SBM_STATUS.POWER_BTN_DURATION & newstat) ? 1 : 0;
+                    int powerbutton = 0 != ((int)SBM_STATUS.AUTO_ON & newstat) ? 1 : 0;
                     if (m_CurrentPowerConfig == null)
                     {
                         m_CurrentPowerConfig = new SBMPowerConfig();
@@ -881,25 +881,25 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                         SBMVVSStatus vvs = new SBMVVSStatus();
                         // A trip forces VVS off in the stored status even if the MCU still reports
                         // it on.
-                        if ((newstat & (int)SBM_STATUS.VVS_TRIPPED) != 0)
+                        if ((newstat & (int)SBM_STATUS.VVS_OVER_CURRENT) != 0)
                         {
                             vvs.m_Tripped = true;
                             vvs.m_Enabled = false;
-                            newstat &= ~(int)SBM_STATUS.VVS_ON;
+                            newstat &= ~(int)SBM_STATUS.VVS_ENABLED;
                         }
                         else
                         {
                             vvs.m_Tripped = false;
                         }
-                        if ((newstat & (int) SBM_STATUS.VVS_ON) != 0)
+                        if ((newstat & (int) SBM_STATUS.VVS_ENABLED) != 0)
                         {
                             // A trip seen before stays latched here: once VVS_TRIPPED is stored, a
                             // status with VVS on but not tripped keeps it tripped. It is cleared
                             // only by a VVS reply that reports not tripped.
-                            if ((m_CurrentStatus & (int)SBM_STATUS.VVS_TRIPPED) != 0)
+                            if ((m_CurrentStatus & (int)SBM_STATUS.VVS_OVER_CURRENT) != 0)
                             {
-                                newstat |= (int)SBM_STATUS.VVS_TRIPPED;
-                                newstat &= ~(int)SBM_STATUS.VVS_ON;
+                                newstat |= (int)SBM_STATUS.VVS_OVER_CURRENT;
+                                newstat &= ~(int)SBM_STATUS.VVS_ENABLED;
                                 vvs.m_Tripped = true;
                                 vvs.m_Enabled = false;
                             }
@@ -915,7 +915,7 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                         // The VVS event fires only when the on or tripped bits differ from the
                         // last stored status, after the latching above.
                         int vvsChange = (m_CurrentStatus ^ (newstat))
-                                         & (int)(SBM_STATUS.VVS_ON|SBM_STATUS.VVS_TRIPPED);
+                                         & (int)(SBM_STATUS.VVS_ENABLED|SBM_STATUS.VVS_OVER_CURRENT);
                         if (vvsChange != 0)
                         {
                             SBMVVSStatusResponse(vvs);
@@ -1039,27 +1039,27 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
                     vvs.m_Current = (inData[index++] + (Int16)(inData[index++] << 8)) / 1000.0;
                     // Maintain Mainline's idea of VVS states
                     // In other words, don't get ahead of the status message
-                    if (vvs.m_Enabled && ((m_CurrentStatus & (int)SBM_STATUS.VVS_TRIPPED) != 0))
+                    if (vvs.m_Enabled && ((m_CurrentStatus & (int)SBM_STATUS.VVS_OVER_CURRENT) != 0))
                     {
                         vvs.m_Enabled = false;
                         vvs.m_Tripped = true;
                     }
                     if (vvs.m_Tripped)
                     {
-                        m_CurrentStatus |= (int)SBM_STATUS.VVS_TRIPPED;
+                        m_CurrentStatus |= (int)SBM_STATUS.VVS_OVER_CURRENT;
                         vvs.m_Enabled = false;
                     }
                     else
                     {
-                        m_CurrentStatus &= ~(int)SBM_STATUS.VVS_TRIPPED;
+                        m_CurrentStatus &= ~(int)SBM_STATUS.VVS_OVER_CURRENT;
                     }
                     if (vvs.m_Enabled)
                     {
-                        m_CurrentStatus |= (int)SBM_STATUS.VVS_ON;
+                        m_CurrentStatus |= (int)SBM_STATUS.VVS_ENABLED;
                     }
                     else
                     {
-                        m_CurrentStatus &= ~(int)SBM_STATUS.VVS_ON;
+                        m_CurrentStatus &= ~(int)SBM_STATUS.VVS_ENABLED;
                     }
                     SBMVVSResponse(vvs);
 
