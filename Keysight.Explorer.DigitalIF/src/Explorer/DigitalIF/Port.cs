@@ -62,10 +62,10 @@ namespace Keysight.Explorer.DigitalIF {
             eventMutex.WaitOne();
 
             try {
-                int alreadyEnabled = ReadRegister(0x18);
+                int alreadyEnabled = ReadRegister(RxAddr.InterruptMask);
 				if (clear) {
 					int newMask = mask & ~alreadyEnabled;
-					WriteRegister(0x14, newMask);
+					WriteRegister(RxAddr.EventClear, newMask);
 				}
 
                 subscriberList.Add(new Subscription(handler, mask, subscriberInfo));

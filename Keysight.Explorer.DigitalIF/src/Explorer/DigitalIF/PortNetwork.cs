@@ -282,9 +282,9 @@ namespace Keysight.Explorer.DigitalIF {
         /// <returns>pointer to captured memory</returns>
         public IntPtr GetCaptureMemoryPointer() {
 
-            int inputWritePosition       = ReadRegister(0x24);
-            int inputSampleBufferSize    = ReadRegister(0x28);
-            int inputCaptureMemoryLength = inputWritePosition * inputSampleBufferSize * 8; 
+            int blockSize                = ReadRegister(RxAddr.BlockSize);
+            int blocksPerCapture         = ReadRegister(RxAddr.BlocksPerCapture);
+            int inputCaptureMemoryLength = blockSize * blocksPerCapture * 8; 
 
             CaptureMemoryAllocateAtLeast(inputCaptureMemoryLength);
 
@@ -595,7 +595,7 @@ namespace Keysight.Explorer.DigitalIF {
         {
             m_Mutex.WaitOne();
             try {
-                WriteRegister(0x14, eventMask);
+                WriteRegister(RxAddr.EventClear, eventMask);
             } finally {
                 m_Mutex.ReleaseMutex();
             }
@@ -617,9 +617,9 @@ namespace Keysight.Explorer.DigitalIF {
 			while (true) {
                 m_Mutex.WaitOne();
                 try {
-                    result = ReadRegister(0x10) & eventMask;
+                    result = ReadRegister(RxAddr.Event) & eventMask;
                     if (result != 0) {
-                        WriteRegister(0x14, result);
+                        WriteRegister(RxAddr.EventClear, result);
                         break;
                     }
                 } finally {
