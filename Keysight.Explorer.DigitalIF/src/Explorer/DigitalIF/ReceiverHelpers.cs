@@ -83,10 +83,10 @@ namespace Keysight.Explorer.DigitalIF
             var isSimData = true;
             switch (address)
             {
-                case 56: ++m_IDataCount; break;
-                case 60: ++m_QDataCount; break;
-                case 64: ++m_IQStrobesCount; break;
-                case 104: ++m_AdcDataCount; break;
+                case RxAddr.SimIData: ++m_IDataCount; break;
+                case RxAddr.SimQData: ++m_QDataCount; break;
+                case RxAddr.SimDataStrobe: ++m_IQStrobesCount; break;
+                case RxAddr.SimAdcData: ++m_AdcDataCount; break;
                 default:
                     isSimData = false;
                     break;
