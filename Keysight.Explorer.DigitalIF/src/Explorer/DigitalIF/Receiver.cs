@@ -181,7 +181,7 @@ namespace Keysight.Explorer.DigitalIF
             // Command values 1, 2, 4, 8, 16, 64, 128 and 256 each trigger a single firmware action
             // in this class: start, arm, trigger, stop, reset, resend density, bump phase and
             // restart traces.
-            m_RxFpga.Command.Write(port, 1);
+            m_RxFpga.Command.Write(port, (int)RxFpga.CommandRegister.Bits.Start);
 
             // Capture reads start at the beginning of the capture memory after each start.
             if (this.CaptureMemoryStream != null)
@@ -205,7 +205,7 @@ namespace Keysight.Explorer.DigitalIF
 
          try
          {
-            m_RxFpga.Command.Write(this.ActivePort, 8);
+            m_RxFpga.Command.Write(this.ActivePort, (int)RxFpga.CommandRegister.Bits.ForceIdle);
          }
          finally
          {
@@ -230,7 +230,7 @@ namespace Keysight.Explorer.DigitalIF
 
          try
          {
-            m_RxFpga.Command.Write(port, 64);
+            m_RxFpga.Command.Write(port, (int)RxFpga.CommandRegister.Bits.ResendDensityBitmapStrobe);
          }
          finally
          {
@@ -250,7 +250,7 @@ namespace Keysight.Explorer.DigitalIF
 
          try
          {
-            m_RxFpga.Command.Write(port, 128);
+            m_RxFpga.Command.Write(port, (int)RxFpga.CommandRegister.Bits.PeriodicTrigTimeBumpStrobe);
          }
          finally
          {
@@ -270,7 +270,7 @@ namespace Keysight.Explorer.DigitalIF
 
          try
          {
-            m_RxFpga.Command.Write(port, 256);
+            m_RxFpga.Command.Write(port, (int)RxFpga.CommandRegister.Bits.RestartTraces);
          }
          finally
          {
@@ -335,7 +335,7 @@ namespace Keysight.Explorer.DigitalIF
 
          try
          {
-            m_RxFpga.Command.Write(port, 4);
+            m_RxFpga.Command.Write(port, (int)RxFpga.CommandRegister.Bits.SoftwareTrigger);
          }
          finally
          {
@@ -356,7 +356,7 @@ namespace Keysight.Explorer.DigitalIF
 
          try
          {
-            m_RxFpga.Command.Write(port, 2);
+            m_RxFpga.Command.Write(port, (int)RxFpga.CommandRegister.Bits.MeasTrigArm);
          }
          finally
          {
@@ -406,7 +406,7 @@ namespace Keysight.Explorer.DigitalIF
             // switchStatus is not sticky... No need to save and restore it
             int switchStatus = ActivePort.ReadRegister(8u);
 
-            m_RxFpga.Command.Write(port, 16);
+            m_RxFpga.Command.Write(port, (int)RxFpga.CommandRegister.Bits.Reset);
 
             ActivePort.WriteRegister(12u, hardwareVersion);
             ActivePort.WriteRegister(8u, switchStatus);
