@@ -579,7 +579,7 @@ namespace Keysight.Explorer.DigitalIF
          // -50, so dataDelay is 50 and trigDelay is 0. At -20 us, trigDelay -2000 gives dataDelay
          // 1022 and trigDelay -978.
          int trigDelay = (int)Math.Round(triggerDelay * chan.SampleRate);
-         int dataDelay = Math.Min(1022,Math.Max(0,-trigDelay));
+         int dataDelay = Math.Min(RxFpga.DataDelayMaximum,Math.Max(0,-trigDelay));
 
          // Density and detector modes never delay the data path; only the IQ and raw ADC types
          // carry a trigger delay here, and any other type gets 0.
@@ -1055,7 +1055,7 @@ namespace Keysight.Explorer.DigitalIF
       {
          // Both arrays must hold exactly 64 taps, which is checked below after the work arrays are
          // allocated.
-         int NUM_PROGRAMMABLE_FILTER_TAPS = 64;
+         int NUM_PROGRAMMABLE_FILTER_TAPS = RxFpga.ProgrammableFilterNumTaps;
          // Transform -1 <= x <= 1 to the FPGA's integer coefficient range
          double floatScaling = 65536.0;
          int[] intReal = new int[NUM_PROGRAMMABLE_FILTER_TAPS];
@@ -1133,7 +1133,7 @@ namespace Keysight.Explorer.DigitalIF
             m_RxFpga.ProgrammableFilterControl.Apply(true);
             for (int ffIndex = 0; ffIndex < FILTER_ARRAY_STRIDE_2.Length; ffIndex++)
             {
-               if (FILTER_ARRAY_STRIDE_2[ffIndex] < 64)
+               if (FILTER_ARRAY_STRIDE_2[ffIndex] < RxFpga.ProgrammableFilterNumTaps)
                {
                   int currCoefficientValue = coefficientArray[selectIFaxis][FILTER_ARRAY_STRIDE_2[ffIndex]];
                   if (currCoefficientValue < minFilterCoeffValue || currCoefficientValue > maxFilterCoeffValueM1)
@@ -1149,7 +1149,7 @@ namespace Keysight.Explorer.DigitalIF
             }
          }
          // Check the FPGA is not reporting any error
-         int programmableFilterStatus = this.ActivePort.ReadRegister(188u);
+         int programmableFilterStatus = this.ActivePort.ReadRegister(RxAddr.ProgrammableFilterDebugFlagsAddr);
          if ((programmableFilterStatus & 0x0F0F0F00) != 0)
          {
             m_RxFpga.ProgrammableFilterControl.ClearDebugFlags = 1;
@@ -1171,7 +1171,7 @@ namespace Keysight.Explorer.DigitalIF
             // Each detector occupies a 0x1000 window starting at 0x8000, read one 32-bit register
             // per bin, 4 bytes apart. For example, Sample data starts at 0xA000. The array must
             // hold 2^FftSizeLog2 entries, and Off or an unknown type throws.
-            UInt32 detectorBaseOffset = unchecked((UInt32)0x00008000);
+            UInt32 detectorBaseOffset = RxAddr.DetectorRamAddr;
             switch (detectorType)
             {
                case DetectorTypes.PositivePeak:

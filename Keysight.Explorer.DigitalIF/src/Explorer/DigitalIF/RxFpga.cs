@@ -1514,7 +1514,7 @@ public class RxFpga
     {
         for (uint i = 0; i < 256; i++)
         {
-            uint colorMapAddr = 0x1000 + 4 * i;
+            uint colorMapAddr = RxAddr.ColorMapRamAddr + 4 * i;
             m_Port.WriteRegister(colorMapAddr, colorMap[i]);
         }
     }
@@ -1527,7 +1527,7 @@ public class RxFpga
     {
         for (uint sample = 0; sample < 1024; sample++)
         {
-            uint windowAddress = 0x2000 + 4 * sample;
+            uint windowAddress = RxAddr.FftWindowRamAddr + 4 * sample;
             int tap;
             if (sample < fftWindow.Length)
                 tap = fftWindow[sample];
