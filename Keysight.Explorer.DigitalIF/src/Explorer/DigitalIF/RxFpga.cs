@@ -1207,90 +1207,90 @@ public class RxFpga
     {
         m_Port = ioPort;
 
-        Command = new CommandRegister(ioPort, 0x04);
-        InterruptMask = new EventRegister(ioPort, 0x18);
-        EventClear = new EventRegister(ioPort, 0x14);
-        Meas = new MeasRegisters(ioPort, 0x20);
-        Event = new EventRegister(ioPort, 0x10);
-        CaptureMemoryAddr = new Register(ioPort, 0x0c);
+        Command = new CommandRegister(ioPort, RxAddr.Command);
+        InterruptMask = new EventRegister(ioPort, RxAddr.InterruptMask);
+        EventClear = new EventRegister(ioPort, RxAddr.EventClear);
+        Meas = new MeasRegisters(ioPort, RxAddr.MeasControl);
+        Event = new EventRegister(ioPort, RxAddr.Event);
+        CaptureMemoryAddr = new Register(ioPort, RxAddr.CaptureMem);
 
-        TrigAddrOffset = new Register(ioPort, 0x30);
+        TrigAddrOffset = new Register(ioPort, RxAddr.TrigAddrOffset);
 
-        Mux = new MuxRegister(ioPort, 0x34);
-        SimIData = new Register(ioPort, 0x38);
-        SimQData = new Register(ioPort, 0x3c);
+        Mux = new MuxRegister(ioPort, RxAddr.Mux);
+        SimIData = new Register(ioPort, RxAddr.SimIData);
+        SimQData = new Register(ioPort, RxAddr.SimQData);
 
-        SimDataStrobe = new SimDataStrobeRegister(ioPort, 0x40);
+        SimDataStrobe = new SimDataStrobeRegister(ioPort, RxAddr.SimDataStrobe);
         // SimAdcData sits at 0x68, out of sequence with the other simulation registers at 0x38 to
         // 0x40.
-        SimAdcData = new SimAdcDataRegister(ioPort, 0x68);
+        SimAdcData = new SimAdcDataRegister(ioPort, RxAddr.SimAdcData);
 
-        Trigger = new TriggerRegister(ioPort, 0x44);
-        AutoTriggerTime = new Register(ioPort, 0x48);
-        TrigGlitchMaskHigh = new Register(ioPort, 0x4c);
-        TrigGlitchMaskLow = new Register(ioPort, 0x50);
+        Trigger = new TriggerRegister(ioPort, RxAddr.Trigger);
+        AutoTriggerTime = new Register(ioPort, RxAddr.AutoTriggerTime);
+        TrigGlitchMaskHigh = new Register(ioPort, RxAddr.TrigGlitchMaskHigh);
+        TrigGlitchMaskLow = new Register(ioPort, RxAddr.TrigGlitchMaskLow);
 
-        VideoTrigLevel = new Register(ioPort, 0x80);
-        TrigHoldOff = new Register(ioPort, 0x84);
+        VideoTrigLevel = new Register(ioPort, RxAddr.VideoTrigLevel);
+        TrigHoldOff = new Register(ioPort, RxAddr.TrigHoldOff);
 
-        SamplesReadyCount = new Register(ioPort, 0x54);
-        SamplesReadyThreshold = new Register(ioPort, 0x58);
-        PreFftTrigDelay = new Register(ioPort, 0xfc);
-        DetectorOffset = new Register(ioPort, 0x100);
-        FftSizeLog2 = new Register(ioPort, 0x10c);
+        SamplesReadyCount = new Register(ioPort, RxAddr.SamplesReadyCount);
+        SamplesReadyThreshold = new Register(ioPort, RxAddr.SamplesReadyThreshold);
+        PreFftTrigDelay = new Register(ioPort, RxAddr.PreFftTrigDelay);
+        DetectorOffset = new Register(ioPort, RxAddr.DetectorOffset);
+        FftSizeLog2 = new Register(ioPort, RxAddr.FftSizeLog2);
 
-        AdcTransform = new AdcTransformRegister(ioPort, 0x64);
-        Decimator = new DecimatorRegister(ioPort, 0x6c);
+        AdcTransform = new AdcTransformRegister(ioPort, RxAddr.AdcTransform);
+        Decimator = new DecimatorRegister(ioPort, RxAddr.Decimator);
 
-        CoarseTimeStep = new Register(ioPort, 0x70);
-        FineTimeStep = new Register(ioPort, 0x74);
-        FineTimeModulus = new Register(ioPort, 0x78);
+        CoarseTimeStep = new Register(ioPort, RxAddr.CoarseTimeStep);
+        FineTimeStep = new Register(ioPort, RxAddr.FineTimeStep);
+        FineTimeModulus = new Register(ioPort, RxAddr.FineTimeModulus);
         
-        AdcClkTrigDelays = new AdcClkTrigDelaysRegister(ioPort, 0x94);
+        AdcClkTrigDelays = new AdcClkTrigDelaysRegister(ioPort, RxAddr.AdcClkTrigDelays);
 
         // Version and HardwareId are only read, never applied.
-        Version = new Register(ioPort, 0xfff0);
-        HardwareId = new Register(ioPort, 0xfff4);
+        Version = new Register(ioPort, RxAddr.Version);
+        HardwareId = new Register(ioPort, RxAddr.HardwareId);
 
-        SerialPortControl = new SerialPortControlRegister(ioPort, 0x10060);
-        SerialPortSlaveSelect = new SerialPortSlaveSelectRegister(ioPort, 0x10070);
-        SerialPortTransmit = new SerialPortTransmitRegister(ioPort, 0x10068);
+        SerialPortControl = new SerialPortControlRegister(ioPort, RxAddr.SerialPortControl);
+        SerialPortSlaveSelect = new SerialPortSlaveSelectRegister(ioPort, RxAddr.SerialPortSlaveSelect);
+        SerialPortTransmit = new SerialPortTransmitRegister(ioPort, RxAddr.SerialPortTransmit);
 
-        AdcDataDelayTaps = new Register(ioPort, 0x7c);
+        AdcDataDelayTaps = new Register(ioPort, RxAddr.AdcDataDelayTaps);
 
-        SignalGeneratorConfig = new SignalGeneratorConfigRegister(ioPort, 0x88);
-        SignalGeneratorFrequency = new Register(ioPort, 0x8c);
-        SignalGeneratorAmplitude = new Register(ioPort, 0x90);
+        SignalGeneratorConfig = new SignalGeneratorConfigRegister(ioPort, RxAddr.SignalGeneratorConfig);
+        SignalGeneratorFrequency = new Register(ioPort, RxAddr.SignalGeneratorFrequency);
+        SignalGeneratorAmplitude = new Register(ioPort, RxAddr.SignalGeneratorAmplitude);
 
-        RtsaDspControl = new RtsaDspControlRegister(ioPort, 0x98);
-        RtsaPlotterControl = new RtsaPlotterControlRegister(ioPort, 0x9c);
-        RtsaFftsPerFrame = new Register(ioPort, 0xa0);
+        RtsaDspControl = new RtsaDspControlRegister(ioPort, RxAddr.RtsaDspControl);
+        RtsaPlotterControl = new RtsaPlotterControlRegister(ioPort, RxAddr.RtsaPlotterControl);
+        RtsaFftsPerFrame = new Register(ioPort, RxAddr.RtsaFftsPerFrame);
 
-        RtsaCaptureMemPhysAddrStart = new Register(ioPort, 0xa4);
-        RtsaRowStepSize = new Register(ioPort, 0xa8);
-        RtsaSimulationFifoFreeCount = new Register(ioPort, 0xac);
-        RtsaLoggerOffset = new Register(ioPort, 0xb0);
-        RtsaLoggerScale = new Register(ioPort, 0xc0);
-        RtsaVideoMemBuffer0 = new Register(ioPort, 0xc4);
-        RtsaVideoMemBuffer1 = new Register(ioPort, 0xc8);
-        RtsaVideoMemBuffer2 = new Register(ioPort, 0xcc);
-        RtsaLastVideoMemBufferWritten = new Register(ioPort, 0xd0);
+        RtsaCaptureMemPhysAddrStart = new Register(ioPort, RxAddr.RtsaCaptureMemPhysAddStart);
+        RtsaRowStepSize = new Register(ioPort, RxAddr.RtsaRowStepSize);
+        RtsaSimulationFifoFreeCount = new Register(ioPort, RxAddr.RtsaSimulationFifoCount);
+        RtsaLoggerOffset = new Register(ioPort, RxAddr.RtsaLoggerOffset);
+        RtsaLoggerScale = new Register(ioPort, RxAddr.RtsaLoggerScale);
+        RtsaVideoMemBuffer0 = new Register(ioPort, RxAddr.RtsaVideoMemBuffer0);
+        RtsaVideoMemBuffer1 = new Register(ioPort, RxAddr.RtsaVideoMemBuffer1);
+        RtsaVideoMemBuffer2 = new Register(ioPort, RxAddr.RtsaVideoMemBuffer2);
+        RtsaLastVideoMemBufferWritten = new Register(ioPort, RxAddr.RtsaLastVideoMemBufferWritten);
 
-        ProgrammableFilterControl = new ProgrammableFilterControlRegister(ioPort, 0xb4);
-        ProgrammableFilterLoadCoefficient = new ProgrammableFilterLoadCoefficientRegister(ioPort, 0xb8);
+        ProgrammableFilterControl = new ProgrammableFilterControlRegister(ioPort, RxAddr.ProgrammableFilterControlAddr);
+        ProgrammableFilterLoadCoefficient = new ProgrammableFilterLoadCoefficientRegister(ioPort, RxAddr.ProgrammableFilterLoadCoefficientAddr);
 
-        PeriodicTrigCoarseTimeStep = new Register(ioPort, 0xdc);
-        PeriodicTrigCoarseModulus = new Register(ioPort, 0xe0);
-        PeriodicTrigFineTimeStep = new Register(ioPort, 0xe4);
-        PeriodicTrigFineModulus = new Register(ioPort, 0xe8);
-        PeriodicTrigCoarseTimeBump = new Register(ioPort, 0xec);
-        PeriodicTrigFineTimeBump = new Register(ioPort, 0xf0);
+        PeriodicTrigCoarseTimeStep = new Register(ioPort, RxAddr.PeriodicTrigCoarseTimeStep);
+        PeriodicTrigCoarseModulus = new Register(ioPort, RxAddr.PeriodicTrigCoarseModulus);
+        PeriodicTrigFineTimeStep = new Register(ioPort, RxAddr.PeriodicTrigFineTimeStep);
+        PeriodicTrigFineModulus = new Register(ioPort, RxAddr.PeriodicTrigFineModulus);
+        PeriodicTrigCoarseTimeBump = new Register(ioPort, RxAddr.PeriodicTrigCoarseTimeBump);
+        PeriodicTrigFineTimeBump = new Register(ioPort, RxAddr.PeriodicTrigFineTimeBump);
 
-        ScaleFactorI = new Register(ioPort, 0xf4);
-        ScaleFactorQ = new Register(ioPort, 0xf8);
+        ScaleFactorI = new Register(ioPort, RxAddr.ScaleFactorI);
+        ScaleFactorQ = new Register(ioPort, RxAddr.ScaleFactorQ);
 
-        TraceConfig = new TraceConfigRegister(ioPort, 0x110);
-        TraceAverageCount = new Register(ioPort, 0x114);
+        TraceConfig = new TraceConfigRegister(ioPort, RxAddr.TraceConfig);
+        TraceAverageCount = new Register(ioPort, RxAddr.TraceAverageCount);
 
         m_HasSetCapability = false;
     }
