@@ -500,10 +500,10 @@ namespace Keysight.Explorer.DigitalIF
          ReceiverChannel chan = m_Channel;
 
          double actualResolutionBandwidth_bins;
-         double fftResolutionWidth_Hz = chan.ResolutionBandwidth_bins;
+         double resolutionBandwidth_bins = chan.ResolutionBandwidth_bins;
          int fftLength = 1 << chan.FftSizeLog2;
 
-         IFftWindow fftWindow = FftWindows.GetWindow(fftLength, fftResolutionWidth_Hz, out actualResolutionBandwidth_bins);
+         IFftWindow fftWindow = FftWindows.GetWindow(fftLength, resolutionBandwidth_bins, out actualResolutionBandwidth_bins);
          double fftWindowFilterGain = fftWindow.Gain;
          // Log10 of the gain here is not multiplied by 20 and is not used. The window gain in dB
          // that is used comes from CalcFftWindowGain_dB.
@@ -858,8 +858,8 @@ namespace Keysight.Explorer.DigitalIF
 
             // The detector offset removes the window gain and adds back the CORDIC compensation.
             // It is stored in 0.0025 dB steps, so 1 dB equals 400 counts.
-            double fftWindowFilterGain = FftWindows.CalcFftWindowGain_dB(chan.ResolutionBandwidth_bins, 1 << chan.FftSizeLog2);
-            double detectorOffset_dB = ComplexMagnitudeCordicScalingFactor_dB - fftWindowFilterGain;
+            double fftWindowFilterGain_dB = FftWindows.CalcFftWindowGain_dB(chan.ResolutionBandwidth_bins, 1 << chan.FftSizeLog2);
+            double detectorOffset_dB = ComplexMagnitudeCordicScalingFactor_dB - fftWindowFilterGain_dB;
             int detectorOffsetFactors = (int)Math.Round(detectorOffset_dB / 0.0025);
             m_RxFpga.DetectorOffset.Value = detectorOffsetFactors;
 
@@ -875,7 +875,7 @@ namespace Keysight.Explorer.DigitalIF
                double scalePerPixel_dB = chan.ScalePerDiv_dB * 10.0 / 160.0;
                double loggerOffset_dB = chan.ReferenceLevelOffset_dB
                                       + ComplexMagnitudeCordicScalingFactor_dB
-                                      - fftWindowFilterGain
+                                      - fftWindowFilterGain_dB
                                       + scalePerPixel_dB / 2.0;
                int loggerOffsetFactors = (int)Math.Round(loggerOffset_dB / 0.0025);
 

@@ -79,7 +79,7 @@ public class RxFpga
         private const int MeasDoneShift = 0;
         private const int MeasDoneMask = 0x01;
         private const int TriggerOccurredShift = 1;
-        private const int TriggeredOccurredMask = 0x01;
+        private const int TriggerOccurredMask = 0x01;
         private const int SamplesReadyShift = 3;
         private const int SamplesReadyMask = 0x01;
         private const int EnteredIdleStateShift = 4;
@@ -140,7 +140,7 @@ public class RxFpga
         }
         public int TriggerOccurred
         {
-            get { return GetField(TriggerOccurredShift, TriggeredOccurredMask); }
+            get { return GetField(TriggerOccurredShift, TriggerOccurredMask); }
         }
         public int SamplesReady
         {
@@ -1180,8 +1180,8 @@ public class RxFpga
             // Get the hardware Id from the internal register.
             if (m_HardwareType == HardwareTypes.Unknown)
             {
-                int m_hardwareId = HardwareId.Read();
-                switch (m_hardwareId)
+                int hardwareId = HardwareId.Read();
+                switch (hardwareId)
                 {
                     case 0x00000100:
                         m_HardwareType = HardwareTypes.ZC702;
