@@ -143,7 +143,7 @@ namespace Keysight.Explorer.DigitalIF
                 var offsetedSample = sample >> (18 + dataLineIndex * 2);
                 unchecked
                 {
-                    var maskedSample = offsetedSample & ((Int32)3);
+                    var maskedSample = offsetedSample & 3;
                     return maskedSample;
                 }
             }).ToArray();

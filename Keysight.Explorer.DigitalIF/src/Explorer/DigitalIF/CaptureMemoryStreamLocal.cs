@@ -46,7 +46,7 @@ namespace Keysight.Explorer.DigitalIF
 
             // check and see if we've already gotten all the samples ready
             int currentSamplesReadyCount = m_Port.ReadRegister(RxAddr.SamplesReadyCount);
-            Int64 currentTotalSamplesReadyCounts = ((Int64)currentSamplesReadyCount) + m_PreviousTotalSamplesReadyCount;
+            Int64 currentTotalSamplesReadyCounts = currentSamplesReadyCount + m_PreviousTotalSamplesReadyCount;
             Int64 currentTotalSamplesReadyBytes = currentTotalSamplesReadyCounts * 8;
 
             m_Port.ReadRegister(RxAddr.Trigger);
@@ -66,7 +66,7 @@ namespace Keysight.Explorer.DigitalIF
 
                 // get the samples ready count and recalculate
                 currentSamplesReadyCount = m_Port.ReadRegister(RxAddr.SamplesReadyCount);
-                currentTotalSamplesReadyCounts = ((Int64)currentSamplesReadyCount) + m_PreviousTotalSamplesReadyCount;
+                currentTotalSamplesReadyCounts = currentSamplesReadyCount + m_PreviousTotalSamplesReadyCount;
                 currentTotalSamplesReadyBytes = currentTotalSamplesReadyCounts * 8;
 
             }

@@ -103,7 +103,7 @@ namespace Keysight.Explorer.DigitalIF {
             }
 
             // Uses ToInt64, so the address arithmetic is 64-bit.
-            return (IntPtr)(((IntPtr)m_CaptureMemoryStartAddress).ToInt64() + readIndex);
+            return (IntPtr)(m_CaptureMemoryStartAddress.ToInt64() + readIndex);
         }
         #endregion
 

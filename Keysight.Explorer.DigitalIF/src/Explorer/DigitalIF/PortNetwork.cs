@@ -413,7 +413,7 @@ namespace Keysight.Explorer.DigitalIF {
         }
 
         public override void WriteStream(SimulatedStreamType streamType, bool trigger, int[] data, int offset, int count) {
-            uint simRxTriggerAddr = (uint)(trigger ? Port.SIM_DATA_TRIGGER_ADDR :Port.SIM_DATA_NO_TRIGGER_ADDR);
+            uint simRxTriggerAddr = trigger ? Port.SIM_DATA_TRIGGER_ADDR :Port.SIM_DATA_NO_TRIGGER_ADDR;
             uint simRxTarget      = BuildTarget(SIM_DATA_DEVICE_ID, (uint)streamType, simRxTriggerAddr);
 
             int[] transferParms = new int[3];

@@ -632,7 +632,7 @@ namespace Keysight.Explorer.DigitalIF
             // AutoTriggerTime is in ms and counted in capture samples. For example, 10 ms at 1 MHz
             // gives 10000. A positive time that rounds to 0 samples is forced to 1, so a tiny
             // auto-trigger time still triggers instead of reading as 0.
-            double autoTrigCtr = (double)chan.AutoTriggerTime / 1000.0 * captureSampleRate;
+            double autoTrigCtr = chan.AutoTriggerTime / 1000.0 * captureSampleRate;
             uint autoTrigSampleCt = (uint)Math.Round(autoTrigCtr);
             
             if (chan.AutoTriggerTime > 0 && autoTrigSampleCt == 0)
@@ -645,14 +645,14 @@ namespace Keysight.Explorer.DigitalIF
          {
             // Outside the density and detector modes the count uses a fixed 1.75e8 Hz clock. For
             // example, 1 ms gives 175000. Values over about 12.27 s exceed the int register range.
-            double autoTrigCtr = (double)chan.AutoTriggerTime / 1000.0 * 1.75e8;
+            double autoTrigCtr = chan.AutoTriggerTime / 1000.0 * 1.75e8;
             m_RxFpga.AutoTriggerTime.Value = (int)Math.Round(autoTrigCtr);
          }
 
          double captureSampleRate_Hz = chan.SampleRate;
          // TriggerHoldOff is multiplied directly by the sample rate, so it is taken in seconds.
          // For example, 1e-3 s at 1 MHz gives 1000 samples.
-         double trigHoldOffSamples = (double)chan.TriggerHoldOff * captureSampleRate_Hz;
+         double trigHoldOffSamples = chan.TriggerHoldOff * captureSampleRate_Hz;
          uint trigHoldOff = (uint)Math.Round(trigHoldOffSamples);
          m_RxFpga.TrigHoldOff.Value = (int)trigHoldOff;
 
@@ -664,8 +664,8 @@ namespace Keysight.Explorer.DigitalIF
              chan.CaptureDataType == CaptureDataTypes.RawAdc)
          {
             // Calibration data from testing this technique
-            double adcClkCycles_per_stage = (double)90;
-            double adcClkCycles_overhead = (double)100;
+            double adcClkCycles_per_stage = 90;
+            double adcClkCycles_overhead = 100;
 
             // The ideal delay is 90 ADC clocks per capture sample plus 100 of overhead. At a 10:1
             // ADC-to-capture ratio that is 1000 clocks. Above a ratio of about 44.4 the 4094 limit
