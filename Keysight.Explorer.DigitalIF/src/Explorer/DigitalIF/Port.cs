@@ -53,8 +53,7 @@ namespace Keysight.Explorer.DigitalIF {
 
 
         public virtual HwEventSubscription GetHwEventSubscription(int eventMask, OpenNETCF.Threading.EventWaitHandle clientEventToSet) {
-            HwEventSubscription subscription = new HwEventSubscription(eventMask, clientEventToSet, (IPort)this);
-            return subscription;
+            return new HwEventSubscription(eventMask, clientEventToSet, (IPort)this);
         }
 
         public virtual void EventSubscribe(PortEventDelegate handler, int mask, bool clear, Object subscriberInfo) {

@@ -227,8 +227,7 @@ namespace Keysight.Explorer.DigitalIF {
         }
 
         public void Connect() {
-            string driverNameDefault = DIF_DRIVER_NAME;
-            Connect(driverNameDefault);
+            Connect(DIF_DRIVER_NAME);
         }
 
         public void Disconnect() {

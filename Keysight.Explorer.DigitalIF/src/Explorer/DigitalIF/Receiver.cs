@@ -382,8 +382,7 @@ namespace Keysight.Explorer.DigitalIF
       /// </summary>
       public int GetNumSamplesReady()
       {
-         int numSamplesReady = m_RxFpga.SamplesReadyCount.Read();
-         return numSamplesReady;
+         return m_RxFpga.SamplesReadyCount.Read();
       }
 
       /// <summary>
@@ -1196,8 +1195,7 @@ namespace Keysight.Explorer.DigitalIF
             UInt32 memLength = (UInt32)1 << this.m_Channel.FftSizeLog2;
             for( UInt32 axisIndex = 0; axisIndex < memLength; axisIndex++)
             {
-               Int32 data = m_Port.ReadRegister(detectorBaseOffset + axisIndex * 4);
-               logDetectorData[axisIndex] = data;
+               logDetectorData[axisIndex] = m_Port.ReadRegister(detectorBaseOffset + axisIndex * 4);
             }
 
          }

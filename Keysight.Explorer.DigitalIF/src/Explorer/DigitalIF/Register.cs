@@ -59,8 +59,7 @@ namespace Keysight.Explorer.DigitalIF {
         }
 
         public void SetField(bool value, int shift, int mask) {
-            int x = value ? 1 : 0;
-            this.SetField(x, shift, mask);
+            this.SetField(value ? 1 : 0, shift, mask);
         }
 
 

@@ -42,9 +42,7 @@ namespace Keysight.Explorer.DigitalIF {
         }
 
         public void SetField(bool value, int shift, int mask, int offset) {
-            int x = value ? 1 : 0;
-
-            this.SetField(x, shift, mask, offset);
+            this.SetField(value ? 1 : 0, shift, mask, offset);
         }
 
         public int GetRegister(int offset) {

@@ -1164,8 +1164,7 @@ public class RxFpga
         get
         {
             int ver = Version.Read();
-            string s = string.Format("{0}.{1:d2}.{2:d2}.{3:d2}", (char)('A' + ((ver >> 24) & 0xff)), (ver >> 16) & 0xff, (ver >> 8) & 0xff, ver & 0xff);
-            return s;
+            return string.Format("{0}.{1:d2}.{2:d2}.{3:d2}", (char)('A' + ((ver >> 24) & 0xff)), (ver >> 16) & 0xff, (ver >> 8) & 0xff, ver & 0xff);
         }
     }
 
