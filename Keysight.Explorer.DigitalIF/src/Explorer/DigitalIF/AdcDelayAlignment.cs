@@ -143,8 +143,7 @@ namespace Keysight.Explorer.DigitalIF
                 var offsetedSample = sample >> (18 + dataLineIndex * 2);
                 unchecked
                 {
-                    var maskedSample = offsetedSample & 3;
-                    return maskedSample;
+                    return offsetedSample & 3;
                 }
             }).ToArray();
 

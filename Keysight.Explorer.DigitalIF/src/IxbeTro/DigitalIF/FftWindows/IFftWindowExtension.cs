@@ -18,8 +18,7 @@ namespace Keysight.IxbeTro.DigitalIF.FftWindows
         {
             // Taps are scaled so that 65536 is the full-scale value, so a window whose taps all
             // equal 65536 has a gain of 1.0. An empty tap array gives 0/0, which is NaN.
-            double result = fftWindow.Taps.Sum() / (Convert.ToDouble(65536) * fftWindow.Taps.Length);
-            return result;
+            return fftWindow.Taps.Sum() / (Convert.ToDouble(65536) * fftWindow.Taps.Length);
         }
 
         /// <summary>
@@ -33,8 +32,7 @@ namespace Keysight.IxbeTro.DigitalIF.FftWindows
             var sum2 = fftWindow.Taps.Select(x => Convert.ToDouble(x)).Sum();
             // The result is N·Σw²/(Σw)², the equivalent noise bandwidth in bins. A rectangular
             // window gives exactly 1.0, for example 4 taps of 1 give 4·4/16.
-            var result = ((fftWindow.Taps.Length * sum) / (sum2 * sum2));
-            return result;
+            return ((fftWindow.Taps.Length * sum) / (sum2 * sum2));
         }
 
         /// <summary>
@@ -57,8 +55,7 @@ namespace Keysight.IxbeTro.DigitalIF.FftWindows
             }
             // Subtracting 20·log10(Σw) references the result to the response at DC, so a bin
             // offset of 0 always returns 0 dB.
-            var result = 10.0*Math.Log10((xsum*xsum) + (ysum*ysum)) - 20.0*Math.Log10(sum2);
-            return result;
+            return 10.0*Math.Log10((xsum*xsum) + (ysum*ysum)) - 20.0*Math.Log10(sum2);
         }
 
         /// <summary>
@@ -82,12 +79,12 @@ namespace Keysight.IxbeTro.DigitalIF.FftWindows
         /// <returns></returns>
         public static double ComputeRtsaMinDetectablePulseWidth_samples(this IFftWindow fftWindow, int numNewSamplesPerFft, double maxAttenuation_dB)
         {
-            var taps = fftWindow.Taps; ;
-            var tapsSum_int_tenths = taps.Sum(x => (long)x);
+            var taps = fftWindow.Taps;
+            var totalTapSum = taps.Sum(x => (long)x);
             var relativeAttenuation = Math.Pow(10.0, maxAttenuation_dB / 20.0);
             // A is the tap-sum threshold. maxAttenuation_dB is expected to be negative, so that A
             // is smaller than the full tap sum; for example, -6 dB makes A about half the sum.
-            var A = (long)(tapsSum_int_tenths * relativeAttenuation);
+            var A = (long)(totalTapSum * relativeAttenuation);
 
             var center = taps.Length / 2;
             var numNewSamplesPerFft_center = (numNewSamplesPerFft + 1) / 2;
@@ -110,8 +107,7 @@ namespace Keysight.IxbeTro.DigitalIF.FftWindows
                 var sum2 = 0L;
                 foreach (var multiplier in multipliers)
                 {
-                    var gain_k = (k * multiplier);
-                    var newOffset = offset + gain_k;
+                    var newOffset = offset + k * multiplier;
                     if (newOffset >= 0 && newOffset < taps.Length)
                     {
                         sum2 += taps[newOffset];
