@@ -389,17 +389,17 @@ namespace Keysight.Explorer.DigitalIF {
         private void EventMain() {
             const bool waitAll = false; // only wait for first signal
 
-            int eventFlags, success;
+            int eventFlags, signaledIndex;
             while (!m_closing) {
                 // Wait for an event, then harvest status of all events
                 do {
-                    success = Core.WaitForMultipleObjects(m_waitEvents, waitAll, System.Threading.Timeout.Infinite);
-                    // success is the index of the first signaled handle; the loop below then polls
+                    signaledIndex = Core.WaitForMultipleObjects(m_waitEvents, waitAll, System.Threading.Timeout.Infinite);
+                    // signaledIndex is the index of the first signaled handle; the loop below then polls
                     // the later handles with zero timeout to gather every event pending at once.
-                    eventFlags = 1 << success;
+                    eventFlags = 1 << signaledIndex;
 
-                    if (success < m_waitEvents.Length && !m_closing) {
-                        for (int i = success; i < m_waitEvents.Length; i++) {
+                    if (signaledIndex < m_waitEvents.Length && !m_closing) {
+                        for (int i = signaledIndex; i < m_waitEvents.Length; i++) {
                             uint waitResult = (uint)Core.WaitForSingleObject(m_waitEvents[i], 0);
                             if (waitResult == 0) {
                                 eventFlags |= 1 << i;
@@ -408,7 +408,7 @@ namespace Keysight.Explorer.DigitalIF {
                         // Signals all gathered bits together, one callback per wake.
                         SignalEvents(0, eventFlags);
                     }
-                } while (success == 0 && !m_closing);
+                } while (signaledIndex == 0 && !m_closing);
             }
         }
         #endregion
