@@ -53,8 +53,7 @@ namespace Keysight.Explorer.DigitalIF {
 
 
         public virtual HwEventSubscription GetHwEventSubscription(int eventMask, OpenNETCF.Threading.EventWaitHandle clientEventToSet) {
-            HwEventSubscription subscription = new HwEventSubscription(eventMask, clientEventToSet, (IPort)this);
-            return subscription;
+            return new HwEventSubscription(eventMask, clientEventToSet, (IPort)this);
         }
 
         public virtual void EventSubscribe(PortEventDelegate handler, int mask, bool clear, Object subscriberInfo) {
@@ -62,10 +61,10 @@ namespace Keysight.Explorer.DigitalIF {
             eventMutex.WaitOne();
 
             try {
-                int alreadyEnabled = ReadRegister(0x18);
+                int alreadyEnabled = ReadRegister(RxAddr.InterruptMask);
 				if (clear) {
 					int newMask = mask & ~alreadyEnabled;
-					WriteRegister(0x14, newMask);
+					WriteRegister(RxAddr.EventClear, newMask);
 				}
 
                 subscriberList.Add(new Subscription(handler, mask, subscriberInfo));

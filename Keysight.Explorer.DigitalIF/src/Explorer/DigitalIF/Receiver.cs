@@ -181,7 +181,7 @@ namespace Keysight.Explorer.DigitalIF
             // Command values 1, 2, 4, 8, 16, 64, 128 and 256 each trigger a single firmware action
             // in this class: start, arm, trigger, stop, reset, resend density, bump phase and
             // restart traces.
-            m_RxFpga.Command.Write(port, 1);
+            m_RxFpga.Command.Write(port, (int)RxFpga.CommandRegister.Bits.Start);
 
             // Capture reads start at the beginning of the capture memory after each start.
             if (this.CaptureMemoryStream != null)
@@ -205,7 +205,7 @@ namespace Keysight.Explorer.DigitalIF
 
          try
          {
-            m_RxFpga.Command.Write(this.ActivePort, 8);
+            m_RxFpga.Command.Write(this.ActivePort, (int)RxFpga.CommandRegister.Bits.ForceIdle);
          }
          finally
          {
@@ -230,7 +230,7 @@ namespace Keysight.Explorer.DigitalIF
 
          try
          {
-            m_RxFpga.Command.Write(port, 64);
+            m_RxFpga.Command.Write(port, (int)RxFpga.CommandRegister.Bits.ResendDensityBitmapStrobe);
          }
          finally
          {
@@ -250,7 +250,7 @@ namespace Keysight.Explorer.DigitalIF
 
          try
          {
-            m_RxFpga.Command.Write(port, 128);
+            m_RxFpga.Command.Write(port, (int)RxFpga.CommandRegister.Bits.PeriodicTrigTimeBumpStrobe);
          }
          finally
          {
@@ -270,7 +270,7 @@ namespace Keysight.Explorer.DigitalIF
 
          try
          {
-            m_RxFpga.Command.Write(port, 256);
+            m_RxFpga.Command.Write(port, (int)RxFpga.CommandRegister.Bits.RestartTraces);
          }
          finally
          {
@@ -335,7 +335,7 @@ namespace Keysight.Explorer.DigitalIF
 
          try
          {
-            m_RxFpga.Command.Write(port, 4);
+            m_RxFpga.Command.Write(port, (int)RxFpga.CommandRegister.Bits.SoftwareTrigger);
          }
          finally
          {
@@ -356,7 +356,7 @@ namespace Keysight.Explorer.DigitalIF
 
          try
          {
-            m_RxFpga.Command.Write(port, 2);
+            m_RxFpga.Command.Write(port, (int)RxFpga.CommandRegister.Bits.MeasTrigArm);
          }
          finally
          {
@@ -382,8 +382,7 @@ namespace Keysight.Explorer.DigitalIF
       /// </summary>
       public int GetNumSamplesReady()
       {
-         int numSamplesReady = m_RxFpga.SamplesReadyCount.Read();
-         return numSamplesReady;
+         return m_RxFpga.SamplesReadyCount.Read();
       }
 
       /// <summary>
@@ -406,7 +405,7 @@ namespace Keysight.Explorer.DigitalIF
             // switchStatus is not sticky... No need to save and restore it
             int switchStatus = ActivePort.ReadRegister(8u);
 
-            m_RxFpga.Command.Write(port, 16);
+            m_RxFpga.Command.Write(port, (int)RxFpga.CommandRegister.Bits.Reset);
 
             ActivePort.WriteRegister(12u, hardwareVersion);
             ActivePort.WriteRegister(8u, switchStatus);
@@ -500,10 +499,10 @@ namespace Keysight.Explorer.DigitalIF
          ReceiverChannel chan = m_Channel;
 
          double actualResolutionBandwidth_bins;
-         double fftResolutionWidth_Hz = chan.ResolutionBandwidth_bins;
+         double resolutionBandwidth_bins = chan.ResolutionBandwidth_bins;
          int fftLength = 1 << chan.FftSizeLog2;
 
-         IFftWindow fftWindow = FftWindows.GetWindow(fftLength, fftResolutionWidth_Hz, out actualResolutionBandwidth_bins);
+         IFftWindow fftWindow = FftWindows.GetWindow(fftLength, resolutionBandwidth_bins, out actualResolutionBandwidth_bins);
          double fftWindowFilterGain = fftWindow.Gain;
          // Log10 of the gain here is not multiplied by 20 and is not used. The window gain in dB
          // that is used comes from CalcFftWindowGain_dB.
@@ -579,7 +578,7 @@ namespace Keysight.Explorer.DigitalIF
          // -50, so dataDelay is 50 and trigDelay is 0. At -20 us, trigDelay -2000 gives dataDelay
          // 1022 and trigDelay -978.
          int trigDelay = (int)Math.Round(triggerDelay * chan.SampleRate);
-         int dataDelay = Math.Min(1022,Math.Max(0,-trigDelay));
+         int dataDelay = Math.Min(RxFpga.DataDelayMaximum,Math.Max(0,-trigDelay));
 
          // Density and detector modes never delay the data path; only the IQ and raw ADC types
          // carry a trigger delay here, and any other type gets 0.
@@ -632,7 +631,7 @@ namespace Keysight.Explorer.DigitalIF
             // AutoTriggerTime is in ms and counted in capture samples. For example, 10 ms at 1 MHz
             // gives 10000. A positive time that rounds to 0 samples is forced to 1, so a tiny
             // auto-trigger time still triggers instead of reading as 0.
-            double autoTrigCtr = (double)chan.AutoTriggerTime / 1000.0 * captureSampleRate;
+            double autoTrigCtr = chan.AutoTriggerTime / 1000.0 * captureSampleRate;
             uint autoTrigSampleCt = (uint)Math.Round(autoTrigCtr);
             
             if (chan.AutoTriggerTime > 0 && autoTrigSampleCt == 0)
@@ -645,14 +644,14 @@ namespace Keysight.Explorer.DigitalIF
          {
             // Outside the density and detector modes the count uses a fixed 1.75e8 Hz clock. For
             // example, 1 ms gives 175000. Values over about 12.27 s exceed the int register range.
-            double autoTrigCtr = (double)chan.AutoTriggerTime / 1000.0 * 1.75e8;
+            double autoTrigCtr = chan.AutoTriggerTime / 1000.0 * 1.75e8;
             m_RxFpga.AutoTriggerTime.Value = (int)Math.Round(autoTrigCtr);
          }
 
          double captureSampleRate_Hz = chan.SampleRate;
          // TriggerHoldOff is multiplied directly by the sample rate, so it is taken in seconds.
          // For example, 1e-3 s at 1 MHz gives 1000 samples.
-         double trigHoldOffSamples = (double)chan.TriggerHoldOff * captureSampleRate_Hz;
+         double trigHoldOffSamples = chan.TriggerHoldOff * captureSampleRate_Hz;
          uint trigHoldOff = (uint)Math.Round(trigHoldOffSamples);
          m_RxFpga.TrigHoldOff.Value = (int)trigHoldOff;
 
@@ -664,8 +663,8 @@ namespace Keysight.Explorer.DigitalIF
              chan.CaptureDataType == CaptureDataTypes.RawAdc)
          {
             // Calibration data from testing this technique
-            double adcClkCycles_per_stage = (double)90;
-            double adcClkCycles_overhead = (double)100;
+            double adcClkCycles_per_stage = 90;
+            double adcClkCycles_overhead = 100;
 
             // The ideal delay is 90 ADC clocks per capture sample plus 100 of overhead. At a 10:1
             // ADC-to-capture ratio that is 1000 clocks. Above a ratio of about 44.4 the 4094 limit
@@ -858,8 +857,8 @@ namespace Keysight.Explorer.DigitalIF
 
             // The detector offset removes the window gain and adds back the CORDIC compensation.
             // It is stored in 0.0025 dB steps, so 1 dB equals 400 counts.
-            double fftWindowFilterGain = FftWindows.CalcFftWindowGain_dB(chan.ResolutionBandwidth_bins, 1 << chan.FftSizeLog2);
-            double detectorOffset_dB = ComplexMagnitudeCordicScalingFactor_dB - fftWindowFilterGain;
+            double fftWindowFilterGain_dB = FftWindows.CalcFftWindowGain_dB(chan.ResolutionBandwidth_bins, 1 << chan.FftSizeLog2);
+            double detectorOffset_dB = ComplexMagnitudeCordicScalingFactor_dB - fftWindowFilterGain_dB;
             int detectorOffsetFactors = (int)Math.Round(detectorOffset_dB / 0.0025);
             m_RxFpga.DetectorOffset.Value = detectorOffsetFactors;
 
@@ -875,7 +874,7 @@ namespace Keysight.Explorer.DigitalIF
                double scalePerPixel_dB = chan.ScalePerDiv_dB * 10.0 / 160.0;
                double loggerOffset_dB = chan.ReferenceLevelOffset_dB
                                       + ComplexMagnitudeCordicScalingFactor_dB
-                                      - fftWindowFilterGain
+                                      - fftWindowFilterGain_dB
                                       + scalePerPixel_dB / 2.0;
                int loggerOffsetFactors = (int)Math.Round(loggerOffset_dB / 0.0025);
 
@@ -1055,7 +1054,7 @@ namespace Keysight.Explorer.DigitalIF
       {
          // Both arrays must hold exactly 64 taps, which is checked below after the work arrays are
          // allocated.
-         int NUM_PROGRAMMABLE_FILTER_TAPS = 64;
+         int NUM_PROGRAMMABLE_FILTER_TAPS = RxFpga.ProgrammableFilterNumTaps;
          // Transform -1 <= x <= 1 to the FPGA's integer coefficient range
          double floatScaling = 65536.0;
          int[] intReal = new int[NUM_PROGRAMMABLE_FILTER_TAPS];
@@ -1133,7 +1132,7 @@ namespace Keysight.Explorer.DigitalIF
             m_RxFpga.ProgrammableFilterControl.Apply(true);
             for (int ffIndex = 0; ffIndex < FILTER_ARRAY_STRIDE_2.Length; ffIndex++)
             {
-               if (FILTER_ARRAY_STRIDE_2[ffIndex] < 64)
+               if (FILTER_ARRAY_STRIDE_2[ffIndex] < RxFpga.ProgrammableFilterNumTaps)
                {
                   int currCoefficientValue = coefficientArray[selectIFaxis][FILTER_ARRAY_STRIDE_2[ffIndex]];
                   if (currCoefficientValue < minFilterCoeffValue || currCoefficientValue > maxFilterCoeffValueM1)
@@ -1149,7 +1148,7 @@ namespace Keysight.Explorer.DigitalIF
             }
          }
          // Check the FPGA is not reporting any error
-         int programmableFilterStatus = this.ActivePort.ReadRegister(188u);
+         int programmableFilterStatus = this.ActivePort.ReadRegister(RxAddr.ProgrammableFilterDebugFlagsAddr);
          if ((programmableFilterStatus & 0x0F0F0F00) != 0)
          {
             m_RxFpga.ProgrammableFilterControl.ClearDebugFlags = 1;
@@ -1171,7 +1170,7 @@ namespace Keysight.Explorer.DigitalIF
             // Each detector occupies a 0x1000 window starting at 0x8000, read one 32-bit register
             // per bin, 4 bytes apart. For example, Sample data starts at 0xA000. The array must
             // hold 2^FftSizeLog2 entries, and Off or an unknown type throws.
-            UInt32 detectorBaseOffset = unchecked((UInt32)0x00008000);
+            UInt32 detectorBaseOffset = RxAddr.DetectorRamAddr;
             switch (detectorType)
             {
                case DetectorTypes.PositivePeak:
@@ -1196,8 +1195,7 @@ namespace Keysight.Explorer.DigitalIF
             UInt32 memLength = (UInt32)1 << this.m_Channel.FftSizeLog2;
             for( UInt32 axisIndex = 0; axisIndex < memLength; axisIndex++)
             {
-               Int32 data = m_Port.ReadRegister(detectorBaseOffset + axisIndex * 4);
-               logDetectorData[axisIndex] = data;
+               logDetectorData[axisIndex] = m_Port.ReadRegister(detectorBaseOffset + axisIndex * 4);
             }
 
          }
