@@ -204,13 +204,13 @@ namespace Sellania.UncLib.LinProp
         }
 		public UncNumber(double value)
 		{
-			this._value = (double)value;
+			this._value = value;
 			// An empty dependency list marks the value as an exact constant.
 			this._dependencies = (new Misc.DependsOn[] { });
 		}
 		internal UncNumber(double value, Misc.DependsOn[] depends_on)
 		{
-			this._value = (double)value;
+			this._value = value;
 			this._dependencies = depends_on;
 		}
 
@@ -221,7 +221,7 @@ namespace Sellania.UncLib.LinProp
 		/// </summary>
 		private UncNumber(double value, UncNumber sys_input_1, double sys_diff_1)
 		{
-			this._value = (double)value;
+			this._value = value;
 			this._dependencies = Misc.DependsOn.ChainRule(value, sys_input_1.Dependencies, sys_diff_1);
 		}
 
@@ -232,7 +232,7 @@ namespace Sellania.UncLib.LinProp
 		/// </summary>
         private UncNumber(double value, UncNumber sys_input_1, double sys_diff_1, UncNumber sys_input_2, double sys_diff_2)
 		{
-			this._value = (double)value;
+			this._value = value;
 			this._dependencies = Misc.DependsOn.ChainRule(value, sys_input_1.Dependencies, sys_diff_1, sys_input_2.Dependencies, sys_diff_2);
 		}
 
@@ -282,34 +282,34 @@ namespace Sellania.UncLib.LinProp
 		}
 		public static UncNumber operator +(UncNumber a, UncNumber b)
 		{
-			double v = (double)a._value + (double)b._value;
+			double v = a._value + b._value;
 			double d1 = 1;
 			double d2 = 1;
 			return (new UncNumber(v, a, d1, b, d2));
 		}
 		public static UncNumber operator -(UncNumber a, UncNumber b)
 		{
-			double v = (double)a._value - (double)b._value;
+			double v = a._value - b._value;
 			double d1 = 1;
 			double d2 = -1;
 			return (new UncNumber(v, a, d1, b, d2));
 		}
 		public static UncNumber operator *(UncNumber a, UncNumber b)
 		{
-			double v = (double)a._value * (double)b._value;
+			double v = a._value * b._value;
 			// For a product, the derivative with respect to each factor is the value of the other
 			// factor.
-			double d1 = (double)b._value;
-			double d2 = (double)a._value;
+			double d1 = b._value;
+			double d2 = a._value;
 			return (new UncNumber(v, a, d1, b, d2));
 		}
 		public static UncNumber operator /(UncNumber a, UncNumber b)
 		{
-			double v = (double)(a._value / b._value);
-			double d1 = (double)(1.0 / b._value);
+			double v = a._value / b._value;
+			double d1 = 1.0 / b._value;
 			// The derivative with respect to b is -a/b^2, written as -v * (1/b). For a = 6 and b =
 			// 2, this gives -3 * 0.5 = -1.5.
-			double d2 = (double)(-v * d1);
+			double d2 = -v * d1;
 			return (new UncNumber(v, a, d1, b, d2));
 		}
 		#endregion Basic operators
@@ -396,8 +396,8 @@ namespace Sellania.UncLib.LinProp
                 int n = this.Dependencies.Length;
                 if (n > 0)
                 {
-                    double sum1 = (double)0;
-                    double sum2 = (double)0;
+                    double sum1 = 0;
+                    double sum2 = 0;
                     foreach (Misc.DependsOn d in this.Dependencies)
                     {
                         double j = d.Jacobi;
@@ -413,7 +413,7 @@ namespace Sellania.UncLib.LinProp
                     // every Jacobi is zero, the result is 0/0 and comes out as NaN.
                     return sum2 / (sum1 * sum1);
                 }
-                return ((double)0);
+                return (0);
             }
         }
         /// <summary>
@@ -423,7 +423,7 @@ namespace Sellania.UncLib.LinProp
         {
             // This fills the lookup table up to order n before it is indexed below.
             Misc.UncLookUp.Compute(n);
-            return (Math.Pow(StdUnc, (double)n) * Misc.UncLookUp.normal_dist[n]);
+            return (Math.Pow(StdUnc, n) * Misc.UncLookUp.normal_dist[n]);
         }
         /// <summary>
         /// Confidence or coverage interval of the marginalized
@@ -646,14 +646,14 @@ namespace Sellania.UncLib.LinProp
 		public UncNumber Divide(UncNumber b) { return (this / b); }
 		public UncNumber Exp()
 		{
-			double v = Math.Exp((double)_value);
-            double d =  Math.Exp((double)_value);
+			double v = Math.Exp(_value);
+            double d =  Math.Exp(_value);
 			return (new UncNumber(v, this, d));
 		}
 		public UncNumber Log()
 		{
-			double v = Math.Log((double)_value);
-            double d = (double)(1.0 / _value);
+			double v = Math.Log(_value);
+            double d = 1.0 / _value;
 			return (new UncNumber(v, this, d));
 		}
 		/// <summary>
@@ -672,46 +672,46 @@ namespace Sellania.UncLib.LinProp
 			// is 0.
 			if (b == 0)
 			{ return (new UncNumber(1.0)); }
-			double v = Math.Pow((double)_value, b);
-			double d = b * Math.Pow((double)_value, b - 1);
+			double v = Math.Pow(_value, b);
+			double d = b * Math.Pow(_value, b - 1);
 			return (new UncNumber(v, this, d));			
 		}
 		public UncNumber Sqrt()
 		{
-			double v = Math.Sqrt((double)_value);
-            double d =(double)(1.0 / (2.0 * Math.Sqrt((double)_value)));
+			double v = Math.Sqrt(_value);
+            double d = 1.0 / (2.0 * Math.Sqrt(_value));
 			return (new UncNumber(v, this, d));
 		}
 		public UncNumber Sin()
 		{
-			double v = Math.Sin((double)_value);
-            double d = Math.Cos((double)_value);
+			double v = Math.Sin(_value);
+            double d = Math.Cos(_value);
 			return (new UncNumber(v, this, d));
 		}
 		public UncNumber Cos()
         {
-            double v = Math.Cos((double)_value);
-            double d = -Math.Sin((double)_value);
+            double v = Math.Cos(_value);
+            double d = -Math.Sin(_value);
 			return (new UncNumber(v, this, d));
 		}
 		public UncNumber Tan()
 		{ return (Sin()/Cos()); }
 		public UncNumber Asin()
 		{
-			double v = Math.Asin((double)_value);
-            double d = (double)(1.0 / Math.Sqrt(1.0 - (double)_value * (double)_value));
+			double v = Math.Asin(_value);
+            double d = 1.0 / Math.Sqrt(1.0 - _value * _value);
 			return (new UncNumber(v, this, d));
 		}
 		public UncNumber Acos()
 		{
-			double v = Math.Acos((double)_value);
-            double d = (double)(-1.0 / Math.Sqrt(1.0 - (double)_value * (double)_value));
+			double v = Math.Acos(_value);
+            double d = -1.0 / Math.Sqrt(1.0 - _value * _value);
 			return (new UncNumber(v, this, d));
 		}
 		public UncNumber Atan()
 		{
-			double v = Math.Atan((double)_value);
-            double d = (double)(1.0 / (1.0 + (double)_value * (double)_value));
+			double v = Math.Atan(_value);
+            double d = 1.0 / (1.0 + _value * _value);
 			return (new UncNumber(v, this, d));
 		}
 		public UncNumber Sinh() { return ((Exp() - (-(this)).Exp())/(UncNumber)2.0); }
@@ -730,7 +730,7 @@ namespace Sellania.UncLib.LinProp
 			else
 			{ return (Negative()); }
 		}
-		public UncNumber Sign() { return ((UncNumber)Math.Sign((double)_value)); }
+		public UncNumber Sign() { return ((UncNumber)Math.Sign(_value)); }
 		public UncNumber Atan2(UncNumber b)
 		{
 			// Atan of this/b alone covers only two quadrants; adding or subtracting pi moves the
