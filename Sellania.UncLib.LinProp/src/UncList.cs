@@ -150,21 +150,21 @@ namespace Sellania.UncLib.LinProp
                 {
                     // The diagonal is the variance u², e.g. u = 0.3 gives 0.09.
                     double r1 = _data[i1].StdUnc * _data[i1].StdUnc;
-                    cv[i1][i1] = (Number)r1;
+                    cv[i1][i1] = r1;
                     for (int i2 = i1 + 1; i2 < n; i2++)
                     {
                         // The two-row Jacobi has one column per input used by either element, so
                         // the covariance is the dot product of its rows. For example, rows [2, 1]
                         // and [3, 0] give 6.
-                        UncList y = (UncList)new UncNumber[] { _data[i1], _data[i2] };
+                        UncList y = new UncNumber[] { _data[i1], _data[i2] };
                         Number[][] x = y.GetJacobi();
 
                         double sum = 0;
                         for (int i3 = 0; i3 < x[0].Length; i3++)
                             sum += x[0][i3].Value * x[1][i3].Value;
 
-                        cv[i1][i2] = (Number)sum;
-                        cv[i2][i1] = (Number)sum;
+                        cv[i1][i2] = sum;
+                        cv[i2][i1] = sum;
                     }
                 });
 

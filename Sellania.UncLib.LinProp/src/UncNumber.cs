@@ -632,11 +632,11 @@ namespace Sellania.UncLib.LinProp
 		public bool IsNotZero() { return (this._value != 0 || !this.IsConst); }
 		public UncNumber Zero
         {
-            get { return ((UncNumber)0.0); }
+            get { return (0.0); }
         }
 		public UncNumber One
         {
-            get { return ((UncNumber)1.0); }
+            get { return (1.0); }
         }
 
 		public UncNumber Add(UncNumber b) { return (this + b); }
@@ -662,7 +662,7 @@ namespace Sellania.UncLib.LinProp
 		public UncNumber Log(UncNumber newBase) { return (Log()/newBase.Log()); }
 		public UncNumber Log10()
 		{
-            return (Log((UncNumber)10));
+            return (Log(10));
 		}
 		public UncNumber Pow(UncNumber b)
 		{ return ((b * Log()).Exp()); }
@@ -714,13 +714,13 @@ namespace Sellania.UncLib.LinProp
             double d = 1.0 / (1.0 + _value * _value);
 			return (new UncNumber(v, this, d));
 		}
-		public UncNumber Sinh() { return ((Exp() - (-(this)).Exp())/(UncNumber)2.0); }
-		public UncNumber Cosh() { return ((Exp() + (-(this)).Exp())/(UncNumber)2.0); }
+		public UncNumber Sinh() { return ((Exp() - (-(this)).Exp())/2.0); }
+		public UncNumber Cosh() { return ((Exp() + (-(this)).Exp())/2.0); }
 		public UncNumber Tanh() { return (Sinh()/Cosh()); }
-		public UncNumber Asinh() { return ((this + (this * this + (UncNumber)1.0).Sqrt()).Log()); }
-		public UncNumber Acosh() { return ((this + (this * this - (UncNumber)1.0).Sqrt()).Log()); }
+		public UncNumber Asinh() { return ((this + (this * this + 1.0).Sqrt()).Log()); }
+		public UncNumber Acosh() { return ((this + (this * this - 1.0).Sqrt()).Log()); }
 		public UncNumber Atanh()
-		{ return (((((UncNumber)1.0) + (this))/(((UncNumber)1.0) - (this))).Log()/(UncNumber)2.0); }
+		{ return (((1.0 + (this))/(1.0 - (this))).Log()/2.0); }
 		public UncNumber Conj() { return (this); }
 		public UncNumber Abs()
 		{
@@ -730,7 +730,7 @@ namespace Sellania.UncLib.LinProp
 			else
 			{ return (Negative()); }
 		}
-		public UncNumber Sign() { return ((UncNumber)Math.Sign(_value)); }
+		public UncNumber Sign() { return (Math.Sign(_value)); }
 		public UncNumber Atan2(UncNumber b)
 		{
 			// Atan of this/b alone covers only two quadrants; adding or subtracting pi moves the
@@ -739,18 +739,18 @@ namespace Sellania.UncLib.LinProp
 			{
 				if (_value < 0)
                 {
-					return (this/b).Atan() - (UncNumber)Math.PI;
+					return (this/b).Atan() - Math.PI;
                 }
 				else
                 {
-					return (this/b).Atan() + (UncNumber)Math.PI;
+					return (this/b).Atan() + Math.PI;
                 }
 			}
 			else if (b._value == 0)
 			{
 				// When b is zero, the result is ±pi/2 as an exact constant with no dependencies.
 				// If this is also zero, the result is 0.
-				return (Sign()*(UncNumber)Math.PI/(UncNumber)2.0); 
+				return (Sign()*Math.PI/2.0); 
 			}
 			else
 			{

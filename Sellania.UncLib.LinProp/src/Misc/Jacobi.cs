@@ -423,17 +423,17 @@ namespace Sellania.UncLib.LinProp.Misc
                     {
                         if (array_of_dependencies[i][jj].InternalId == sys_ids[j])
                         {
-                            mat[i][j] = (Number)array_of_dependencies[i][jj].Jacobi;
+                            mat[i][j] = array_of_dependencies[i][jj].Jacobi;
                             jj++;
                         }
                         else
                         {
-                            mat[i][j] = (Number)0.0;
+                            mat[i][j] = 0.0;
                         }
                     }
                     else
                     {
-                        mat[i][j] = (Number)0.0;
+                        mat[i][j] = 0.0;
                     }
                 }
             }
