@@ -149,8 +149,7 @@ namespace Sellania.UncLib.LinProp
             Parallel.For(0, n, i1 =>
                 {
                     // The diagonal is the variance u², e.g. u = 0.3 gives 0.09.
-                    double r1 = _data[i1].StdUnc * _data[i1].StdUnc;
-                    cv[i1][i1] = r1;
+                    cv[i1][i1] = _data[i1].StdUnc * _data[i1].StdUnc;
                     for (int i2 = i1 + 1; i2 < n; i2++)
                     {
                         // The two-row Jacobi has one column per input used by either element, so

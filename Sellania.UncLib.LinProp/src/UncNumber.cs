@@ -255,8 +255,7 @@ namespace Sellania.UncLib.LinProp
         /// </summary>
         public static implicit operator UncNumber(double a)
         {
-            UncNumber u = new UncNumber {_value = a, _dependencies = new Misc.DependsOn[] { }};
-            return (u);
+            return (new UncNumber {_value = a, _dependencies = new Misc.DependsOn[] { }});
         }
 
         /// <summary>
@@ -264,8 +263,7 @@ namespace Sellania.UncLib.LinProp
         /// </summary>
         public static implicit operator UncNumber(Core.Number a)
         {
-            UncNumber u = new UncNumber { _value = a.Value, _dependencies = new Misc.DependsOn[] { } };
-            return (u);
+            return (new UncNumber { _value = a.Value, _dependencies = new Misc.DependsOn[] { } });
         }
 		#endregion Constructors and conversion operators
 
