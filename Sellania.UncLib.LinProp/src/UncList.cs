@@ -20,7 +20,7 @@ namespace Sellania.UncLib.LinProp
         /// <summary>
         /// Internal data
         /// </summary>
-        UncNumber[] h;
+        UncNumber[] _numbers;
 
         #region public operator overloads
 
@@ -126,7 +126,7 @@ namespace Sellania.UncLib.LinProp
         /// Try to access the row-pointer to avoide data copying
         /// if you get the value and change it afterwards, you wont change the original value
         /// </remarks>
-        public UncNumber[] data { get { return h; } set { h = value; } }
+        public UncNumber[] data { get { return _numbers; } set { _numbers = value; } }
 
         /// <summary>
         /// Compute the covariance matrix between all elements of this list

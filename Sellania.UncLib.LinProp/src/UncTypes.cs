@@ -231,8 +231,8 @@ namespace Sellania.UncLib.LinProp
     {
         InputId _id;
         string _descr;
-        double _unc3;
-        double _unc4;
+        double _unccomponent;
+        double _uncpercentage;
 
         /// <summary>
         /// Id of this input
@@ -249,11 +249,11 @@ namespace Sellania.UncLib.LinProp
         /// <summary>
         /// The uncertainty component this item provides
         /// </summary>
-        public double UncComponent { get { return _unc3; } set { _unc3 = value; } }
+        public double UncComponent { get { return _unccomponent; } set { _unccomponent = value; } }
         /// <summary>
         /// The relative uncertainty component this item provides (in percent)
         /// </summary>
-        public double UncPercentage { get { return _unc4; } set { _unc4 = value; } }
+        public double UncPercentage { get { return _uncpercentage; } set { _uncpercentage = value; } }
 
         /// <summary>
         /// Override ToString()
