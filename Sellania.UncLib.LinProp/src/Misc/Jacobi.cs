@@ -98,10 +98,10 @@ namespace Sellania.UncLib.LinProp.Misc
                 }
             }
 
-            // n0 counts the entries set to exactly 0, which is exactly what RemvoveZeroElements
+            // n0 counts the entries set to exactly 0, which is exactly what RemoveZeroElements
             // drops.
             if ((n0 > 0) && (Global.RemoveZeroElementsFromJacobi)) 
-                return RemvoveZeroElements(new_sys, n0);
+                return RemoveZeroElements(new_sys, n0);
 
             return new_sys;
         }
@@ -192,7 +192,7 @@ namespace Sellania.UncLib.LinProp.Misc
             }
 
             if ((n0 > 0) && (Global.RemoveZeroElementsFromJacobi))
-                return RemvoveZeroElements(new_sys, n0);
+                return RemoveZeroElements(new_sys, n0);
 
             return new_sys;
         }
@@ -244,7 +244,7 @@ namespace Sellania.UncLib.LinProp.Misc
             }
 
             if ((n02 > 0) && (Global.RemoveZeroElementsFromJacobi))
-                return RemvoveZeroElements(sys_ret, n02);
+                return RemoveZeroElements(sys_ret, n02);
 
             return sys_ret;
         }
@@ -252,7 +252,7 @@ namespace Sellania.UncLib.LinProp.Misc
         /// <summary>
         /// n0 must equal the number of zero entries, otherwise the output size does not match.
         /// </summary>
-        static DependsOn[] RemvoveZeroElements(DependsOn[] d, int n0)
+        static DependsOn[] RemoveZeroElements(DependsOn[] d, int n0)
         {
             int n = d.Length;
             DependsOn[] d0 = new DependsOn[n - n0];
