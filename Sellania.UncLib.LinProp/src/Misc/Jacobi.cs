@@ -557,14 +557,14 @@ namespace Sellania.UncLib.LinProp.Misc
 
             CommonJacobi2 cj2 = BuildCommonJacobi2(array_of_dependencies_zx, array_of_dependencies_yx);
 
-            Number[][] gr;
+            Number[][] zy;
             if (cj2.yx_is_eye)
             {
-                gr = cj2.zx;
+                zy = cj2.zx;
             }
             else
             {
-                gr = LinAlg.Dot<Number>(
+                zy = LinAlg.Dot<Number>(
                     LinAlg.Dot<Number>(cj2.zx, LinAlg.Transpose<Number>(cj2.yx)),
                     LinAlg.Inv<Number>(
                         LinAlg.Dot<Number>(cj2.yx, LinAlg.Transpose<Number>(cj2.yx))));
@@ -572,8 +572,8 @@ namespace Sellania.UncLib.LinProp.Misc
 
             Number[][] yy = LinAlg.Dot<Number>(cj2.yx, LinAlg.Transpose<Number>(cj2.yx));
 
-            int n1 = gr.Length, n2 = 0;
-            if (n1 > 0) n2 = gr[0].Length;
+            int n1 = zy.Length, n2 = 0;
+            if (n1 > 0) n2 = zy[0].Length;
 
             Number[][] ret = new Number[n1][];
 
@@ -583,7 +583,7 @@ namespace Sellania.UncLib.LinProp.Misc
                 for (int j = 0; j < n2; j++)
                 {
                     // For example, sensitivity 2 with u_y = 0.1 gives 0.2.
-                    ret[i][j] = gr[i][j].Multiply(yy[j][j].Sqrt());
+                    ret[i][j] = zy[i][j].Multiply(yy[j][j].Sqrt());
                 }
             }
 
