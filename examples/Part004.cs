@@ -5,7 +5,7 @@ using Sellania.UncLib.LinProp;
 namespace Examples
 {
     /// <summary>
-    /// Part 004: the product of two uncertain inputs, its 95 % interval and its budget.
+    /// Uncertainty propagation: the product of two uncertain inputs, its 95 % interval and its budget.
     /// Arguments: a u(a) b u(b), default 2 0.1 3 0.2.
     /// </summary>
     static class Part004
