@@ -98,10 +98,10 @@ namespace Sellania.UncLib.LinProp.Misc
                 }
             }
 
-            // n0 counts the entries set to exactly 0, which is exactly what RemvoveZeroElements
+            // n0 counts the entries set to exactly 0, which is exactly what RemoveZeroElements
             // drops.
             if ((n0 > 0) && (Global.RemoveZeroElementsFromJacobi)) 
-                return RemvoveZeroElements(new_sys, n0);
+                return RemoveZeroElements(new_sys, n0);
 
             return new_sys;
         }
@@ -192,7 +192,7 @@ namespace Sellania.UncLib.LinProp.Misc
             }
 
             if ((n0 > 0) && (Global.RemoveZeroElementsFromJacobi))
-                return RemvoveZeroElements(new_sys, n0);
+                return RemoveZeroElements(new_sys, n0);
 
             return new_sys;
         }
@@ -244,7 +244,7 @@ namespace Sellania.UncLib.LinProp.Misc
             }
 
             if ((n02 > 0) && (Global.RemoveZeroElementsFromJacobi))
-                return RemvoveZeroElements(sys_ret, n02);
+                return RemoveZeroElements(sys_ret, n02);
 
             return sys_ret;
         }
@@ -252,7 +252,7 @@ namespace Sellania.UncLib.LinProp.Misc
         /// <summary>
         /// n0 must equal the number of zero entries, otherwise the output size does not match.
         /// </summary>
-        static DependsOn[] RemvoveZeroElements(DependsOn[] d, int n0)
+        static DependsOn[] RemoveZeroElements(DependsOn[] d, int n0)
         {
             int n = d.Length;
             DependsOn[] d0 = new DependsOn[n - n0];
@@ -423,17 +423,17 @@ namespace Sellania.UncLib.LinProp.Misc
                     {
                         if (array_of_dependencies[i][jj].InternalId == sys_ids[j])
                         {
-                            mat[i][j] = (Number)array_of_dependencies[i][jj].Jacobi;
+                            mat[i][j] = array_of_dependencies[i][jj].Jacobi;
                             jj++;
                         }
                         else
                         {
-                            mat[i][j] = (Number)0.0;
+                            mat[i][j] = 0.0;
                         }
                     }
                     else
                     {
-                        mat[i][j] = (Number)0.0;
+                        mat[i][j] = 0.0;
                     }
                 }
             }
@@ -557,14 +557,14 @@ namespace Sellania.UncLib.LinProp.Misc
 
             CommonJacobi2 cj2 = BuildCommonJacobi2(array_of_dependencies_zx, array_of_dependencies_yx);
 
-            Number[][] gr;
+            Number[][] zy;
             if (cj2.yx_is_eye)
             {
-                gr = cj2.zx;
+                zy = cj2.zx;
             }
             else
             {
-                gr = LinAlg.Dot<Number>(
+                zy = LinAlg.Dot<Number>(
                     LinAlg.Dot<Number>(cj2.zx, LinAlg.Transpose<Number>(cj2.yx)),
                     LinAlg.Inv<Number>(
                         LinAlg.Dot<Number>(cj2.yx, LinAlg.Transpose<Number>(cj2.yx))));
@@ -572,8 +572,8 @@ namespace Sellania.UncLib.LinProp.Misc
 
             Number[][] yy = LinAlg.Dot<Number>(cj2.yx, LinAlg.Transpose<Number>(cj2.yx));
 
-            int n1 = gr.Length, n2 = 0;
-            if (n1 > 0) n2 = gr[0].Length;
+            int n1 = zy.Length, n2 = 0;
+            if (n1 > 0) n2 = zy[0].Length;
 
             Number[][] ret = new Number[n1][];
 
@@ -583,7 +583,7 @@ namespace Sellania.UncLib.LinProp.Misc
                 for (int j = 0; j < n2; j++)
                 {
                     // For example, sensitivity 2 with u_y = 0.1 gives 0.2.
-                    ret[i][j] = gr[i][j].Multiply(yy[j][j].Sqrt());
+                    ret[i][j] = zy[i][j].Multiply(yy[j][j].Sqrt());
                 }
             }
 
