@@ -305,6 +305,35 @@ namespace Tests
         }
 
         [Fact]
+        public void SBMShow_OneReplyEndsOneWait_TheNextWaitShowsItsOwnReply()
+        {
+            SBMdriver d = Connect();
+            StringWriter text = new StringWriter();
+            TextWriter writer = TextWriter.Synchronized(text);
+            SBMShow show = new SBMShow(d, writer);
+            // holds the driver thread inside the version reply until the next wait has begun
+            ManualResetEvent nextWaitBegun = new ManualResetEvent(false);
+            d.SBMVersionResponse += r => nextWaitBegun.WaitOne(5000);
+            Task query = Task.Run(() => { Thread.Sleep(200); d.SendQuery(SBM_MESSAGE.MCUVERSION); });
+            show.WaitForResponse(SBM_MESSAGE.MCUVERSION);
+            query.Wait();
+            query = Task.Run(() =>
+            {
+                Thread.Sleep(200);
+                nextWaitBegun.Set();
+                Thread.Sleep(200);
+                d.SendQuery(SBM_MESSAGE.TEMPERATURES);
+            });
+            show.WaitForResponse(SBM_MESSAGE.TEMPERATURES);
+            query.Wait();
+            string shown;
+            lock (writer)
+                shown = text.ToString();
+            Assert.Contains(string.Format("  RF Board1:      {0} C", m_Mcu.Temperatures[2]), shown);
+            show.Dispose();
+        }
+
+        [Fact]
         public void SBMStorage_WriteOffSectorThenRead_GivesTheBytesBackAndLeavesTheRest()
         {
             SBMdriver d = Connect();

@@ -117,55 +117,8 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
         /// <param name="msg"></param>
         public void WaitForResponse(SBM_MESSAGE msg)
         {
-            // get the message expected and hook up the notification delegate)
+            // the handlers the constructor hooked signal this event, once per reply
             m_DoneEvent = new AutoResetEvent(false);
-            // Hooks the handler for the awaited kind once more, on top of the one the constructor
-            // added, so while waiting that handler runs once per copy. The switch further down
-            // removes exactly one copy, which brings the count back to where it was. STATUS hooks
-            // the power-status handler, since the status handler never signals m_DoneEvent.
-            switch (msg)
-            {
-                case SBM_MESSAGE.STATUS:
-                    m_SBMdriver.SBMPowerStatusResponse += OnMcuPowerStatusResponse;
-                    break;
-                case SBM_MESSAGE.MCUVERSION:
-                    m_SBMdriver.SBMVersionResponse += OnMcuVersionResponse;
-                    break;
-                case SBM_MESSAGE.TEMPERATURES:
-                    m_SBMdriver.SBMTemperatureResponse += OnMcuTemperatureResponse;
-                    break;
-                case SBM_MESSAGE.BRIGHTNESS:
-                    m_SBMdriver.SBMBrightnessResponse += OnMcuBrightnessResponse;
-                    break;
-                case SBM_MESSAGE.CHARGERDATA:
-                    m_SBMdriver.SBMChargerDataResponse += OnMcuChargerDataResponse;
-                    break;
-                case SBM_MESSAGE.BATTERYDATA:
-                    m_SBMdriver.SBMBatteryDetailsResponse += OnMcuBatteryDetailsResponse;
-                    break;
-                case SBM_MESSAGE.BATTERYINFO:
-                    m_SBMdriver.SBMBatteryInfoResponse += OnMcuBatteryInfoResponse;
-                    break;
-                case SBM_MESSAGE.STORAGEINFO:
-                    m_SBMdriver.SBMStorageInfoResponse += OnMcuStorageInfoResponse;
-                    break;
-                case SBM_MESSAGE.POWERCONFIG:
-                    m_SBMdriver.SBMPowerConfigResponse += OnMcuPowerConfigResponse;
-                    break;
-                case SBM_MESSAGE.VVS:
-                    m_SBMdriver.SBMVVSResponse += OnMcuVVSResponse;
-                    break;
-                case SBM_MESSAGE.HWID:
-                    m_SBMdriver.SBMHardwareIDResponse += OnHardwareIDResponse;
-                    break;
-
-                // actions are ignored
-                case SBM_MESSAGE.ACTIONS:
-                case SBM_MESSAGE.STORAGEDATA_READ:
-                case SBM_MESSAGE.STORAGEDATA_WRITE:
-                default:
-                    break;
-            }
 
             // wait for the message to be recevied
             if (m_DoneEvent.WaitOne(5000, false))
@@ -175,51 +128,6 @@ namespace Agilent.CYVOTOR.Explorer.SystemBoardMCU
 
             // disable the notification
             m_DoneEvent = null;// release the event
-            // Has to mirror the first switch case for case, so the number of subscriptions returns
-            // to what the constructor left.
-            switch (msg)
-            {
-                case SBM_MESSAGE.STATUS:
-                    m_SBMdriver.SBMPowerStatusResponse -= OnMcuPowerStatusResponse;
-                    break;
-                case SBM_MESSAGE.MCUVERSION:
-                    m_SBMdriver.SBMVersionResponse -= OnMcuVersionResponse;
-                    break;
-                case SBM_MESSAGE.TEMPERATURES:
-                    m_SBMdriver.SBMTemperatureResponse -= OnMcuTemperatureResponse;
-                    break;
-                case SBM_MESSAGE.BRIGHTNESS:
-                    m_SBMdriver.SBMBrightnessResponse -= OnMcuBrightnessResponse;
-                    break;
-                case SBM_MESSAGE.CHARGERDATA:
-                    m_SBMdriver.SBMChargerDataResponse -= OnMcuChargerDataResponse;
-                    break;
-                case SBM_MESSAGE.BATTERYDATA:
-                    m_SBMdriver.SBMBatteryDetailsResponse -= OnMcuBatteryDetailsResponse;
-                    break;
-                case SBM_MESSAGE.BATTERYINFO:
-                    m_SBMdriver.SBMBatteryInfoResponse -= OnMcuBatteryInfoResponse;
-                    break;
-                case SBM_MESSAGE.STORAGEINFO:
-                    m_SBMdriver.SBMStorageInfoResponse -= OnMcuStorageInfoResponse;
-                    break;
-                case SBM_MESSAGE.POWERCONFIG:
-                    m_SBMdriver.SBMPowerConfigResponse -= OnMcuPowerConfigResponse;
-                    break;
-                case SBM_MESSAGE.VVS:
-                    m_SBMdriver.SBMVVSResponse -= OnMcuVVSResponse;
-                    break;
-                case SBM_MESSAGE.HWID:
-                    m_SBMdriver.SBMHardwareIDResponse -= OnHardwareIDResponse;
-                    break;
-
-                // actions are ignored
-                case SBM_MESSAGE.ACTIONS:
-                case SBM_MESSAGE.STORAGEDATA_READ:
-                case SBM_MESSAGE.STORAGEDATA_WRITE:
-                default:
-                    break;
-            }
 
             return;
         }
